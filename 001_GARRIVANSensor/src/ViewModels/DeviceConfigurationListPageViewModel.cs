@@ -1,0 +1,299 @@
+using GARRIVAN.Sensor.BLE.Enum;
+using GARRIVAN.Sensor.BLE.EventArgs;
+using GARRIVAN.Sensor.BLE.Interface;
+using GARRIVAN.Sensor.Models;
+using GARRIVAN.Sensor.Resources.Translations;
+using GARRIVAN.Sensor.Services;
+using GARRIVAN.Sensor.ViewModels.Base;
+using GARRIVAN.Sensor.Views;
+using Prism.Navigation;
+using System.Collections.Generic;
+using System.Windows.Input;
+using Xamarin.Forms;
+
+namespace GARRIVAN.Sensor.ViewModels
+{
+    public class DeviceConfigurationListPageViewModel : BaseViewModel, INavigationAware, INavigatedAware
+    {
+        bool deviceParamsReceived;
+        bool testModeReceived;
+        bool loadLevelReceived;
+        bool lightSensorLevelReceived;
+        bool profileReceived;
+        bool cdParamsReceived;
+        bool cdWarningShown;
+
+        DiscoveredDevice device;
+        INavigationParameters navParameters;
+        ISensorService sensorService;
+
+        public DiscoveredDevice Device {
+            get => device;
+            set {
+                SetProperty(ref device, value);
+            }
+        }
+        public INavigationParameters NavigationParameters {
+            get => navParameters;
+            set {
+                SetProperty(ref navParameters, value);
+            }
+        }
+        public ISensorService SensorService {
+            get => sensorService;
+            set {
+                SetProperty(ref sensorService, value);
+            }
+        }
+        /// <summary>
+        /// Takes the page name from the pair's Value; its Key is ignored.
+        /// </summary>
+        public ICommand NavigateCommand => new Command<KeyValuePair<string, string>>(
+            async pair => {
+                await Navigate(pair.Value);
+            }
+        );
+
+        public ICommand NavigateToCommand => new Command<string>(
+            async link => {
+                await Navigate(link);
+            }
+        );
+        public DeviceConfigurationListPageViewModel(
+            ISensorService sensor,
+            INavigationService navigationService,
+            IPopupService popupService,
+            ITranslateManager translateManager
+            ) : base(navigationService, popupService, translateManager)
+        {
+            SensorService = sensor;
+            Device = SensorService.Device;
+        }
+
+        async System.Threading.Tasks.Task Navigate(string path)
+        {
+            var navParams = new NavigationParameters();
+            // TOF devices use a different page for the general configuration section.
+            if (Device.ProfileType == ProfileType.TOF && path.Equals(nameof(DeviceConfigurationPage)))
+            {
+                path = nameof(DeviceConfigurationFDPPage);
+            }
+
+            await NavigationService.NavigateAsync(path, navParams);
+        }
+        /// <summary>
+        /// Drives a chain of requests: each reply (or a retry) re-enters here, and the first
+        /// missing item in the order profile, device params, test mode, CD params, then load and
+        /// light levels is requested next, so only one request is outstanding at a time until load
+        /// level.
+        /// </summary>
+        async void Bluetooth_MessageReceivedEvent(object sender, SensorMessageEventArgs e)
+        {
+            switch (e.Type)
+            {
+                case SensorBLEMessageID.GetProfile:
+                    Device.Profile.Name = Device.Name;
+                    Device.Profile.ChangedProperties.Clear();
+                    profileReceived = true;
+                    break;
+                case SensorBLEMessageID.SwitchProfile:
+                    Device.Profile.Name = Device.Name;
+                    Device.Profile.ChangedProperties.Clear();
+                    profileReceived = true;
+                    // After a profile switch a ChangeParam with 0x0003 follows, and the chain
+                    // continues below.
+                    await SensorService.SendMessage(SensorBLEMessageID.ChangeParam, 0x0003);
+                    break;
+                case SensorBLEMessageID.DEVICE_PARAMS:
+                    deviceParamsReceived = true;
+                    break;
+                case SensorBLEMessageID.MSG_ID_CD_PARAMS:
+                    Device.Profile.ChangedProperties.Clear();
+                    cdParamsReceived = true;
+                    Device.CDSupport = true;
+                    break;
+                case SensorBLEMessageID.TESTMODE_PARAMS:
+                    testModeReceived = true;
+                    break;
+                // Load level and light level replies return here without requesting anything more,
+                // because both are requested together in one pass below.
+                case SensorBLEMessageID.DEVICE_LOAD_LEVEL_1_10:
+                    loadLevelReceived = true;
+                    // For these device types the current dimmer level is written straight back to
+                    // the device once its load level has been read.
+                    if(Device.DeviceType == DeviceType.LampMyGateway || device.DeviceType == DeviceType.LampBase)
+                    {
+                        await SensorService.SendMessage(SensorBLEMessageID.DEVICE_LOAD_LEVEL_1_10, Device.DimmerLevel);
+                    }
+                    UpdateActivity();
+                    return;
+                case SensorBLEMessageID.GET_LIGHT_SENSOR_LEVEL:
+                    lightSensorLevelReceived = true;
+                    UpdateActivity();
+                    return;
+            }
+
+            if (!profileReceived)
+            {
+                try
+                {
+                    await SensorService.GetProfile();
+                }
+                catch (System.Exception ex)
+                {
+                    // On failure the same message is replayed after 100 ms; there is no retry
+                    // limit, so a request that keeps failing is retried for as long as the handler
+                    // stays subscribed.
+                    await System.Threading.Tasks.Task.Run(async () =>
+                    {
+                        await System.Threading.Tasks.Task.Delay(100);
+                        Bluetooth_MessageReceivedEvent(sender, e);
+                    });
+                }
+                return;
+            }
+            if (!deviceParamsReceived)
+            {
+                try
+                {
+                    await SensorService.RequestData(SensorBLEMessageID.DEVICE_PARAMS);
+                }
+                catch (System.Exception ex)
+                {
+                    await System.Threading.Tasks.Task.Run(async () =>
+                    {
+                        await System.Threading.Tasks.Task.Delay(100);
+                        Bluetooth_MessageReceivedEvent(sender, e);
+                    });
+                }
+                return;
+            }
+            if (!testModeReceived)
+            {
+                try
+                {
+                    await SensorService.RequestData(SensorBLEMessageID.TESTMODE_PARAMS);
+                }
+                catch (System.Exception ex)
+                {
+                    await System.Threading.Tasks.Task.Run(async () =>
+                    {
+                        await System.Threading.Tasks.Task.Delay(100);
+                        Bluetooth_MessageReceivedEvent(sender, e);
+                    });
+                }
+                return;
+            }
+            if (!cdParamsReceived)
+            {
+                try
+                {
+                    await SensorService.RequestData(SensorBLEMessageID.MSG_ID_CD_PARAMS);
+                    // If no CD params reply arrives within 5 seconds the device is treated as
+                    // lacking continuous dimming, and the chain is resumed with an Unknown message
+                    // so it moves on to the load level.
+                    await System.Threading.Tasks.Task.Run(async () =>
+                    {
+                        await System.Threading.Tasks.Task.Delay(5 * 1000);
+                        // A reply that arrived during the wait has already set the flag, so
+                        // CDSupport is not overwritten with false.
+                        if (!cdParamsReceived)
+                        {
+                            cdParamsReceived = true;
+                            Device.CDSupport = false;
+                            Bluetooth_MessageReceivedEvent(this, new SensorMessageEventArgs(SensorBLEMessageID.Unknown));
+                        }
+                    });
+                }
+                catch (System.Exception ex)
+                {
+                    await System.Threading.Tasks.Task.Run(async () =>
+                    {
+                        await System.Threading.Tasks.Task.Delay(100);
+                        Bluetooth_MessageReceivedEvent(sender, e);
+                    });
+                }
+                return;
+            }
+            // Unlike the earlier steps there is no return after this request, so the light level
+            // request is sent in the same pass.
+            if (!loadLevelReceived)
+            {
+                try
+                {
+                    await SensorService.RequestData(SensorBLEMessageID.DEVICE_LOAD_LEVEL_1_10);
+                }
+                catch (System.Exception ex)
+                {
+                    await System.Threading.Tasks.Task.Run(async () =>
+                    {
+                        await System.Threading.Tasks.Task.Delay(100);
+                        Bluetooth_MessageReceivedEvent(sender, e);
+                    });
+                }
+            }
+            if (!lightSensorLevelReceived)
+            {
+                try
+                {
+                    await SensorService.RequestData(SensorBLEMessageID.GET_LIGHT_SENSOR_LEVEL);
+                }
+                catch (System.Exception ex)
+                {
+                    await System.Threading.Tasks.Task.Run(async () =>
+                    {
+                        await System.Threading.Tasks.Task.Delay(100);
+                        Bluetooth_MessageReceivedEvent(sender, e);
+                    });
+                }
+            }
+            UpdateActivity();
+        }
+
+        async void UpdateActivity()
+        {
+            // The busy indicator stays on until all six replies have arrived.
+            IsActivity = !(profileReceived && deviceParamsReceived && testModeReceived && loadLevelReceived && lightSensorLevelReceived && cdParamsReceived);
+            // The warning shows at most once per view model, and only after loading ends with
+            // CDSupport explicitly false.
+            if(!IsActivity && Device.CDSupport == false && !cdWarningShown)
+            {
+                cdWarningShown = true;
+                await PopupService.ShowAlertAsync(new Alert()
+                {
+                    Title = TranslateManager.Translate("ContinuousDimming"),
+                    Message = TranslateManager.Translate("CDNoSupportMessage"),
+                    CancelText = TranslateManager.Translate("Done")
+                });
+            }
+        }
+        public void OnNavigatedFrom(INavigationParameters parameters)
+        {
+            // Unsubscribing stops the request chain from running while another page is shown;
+            // flags already set persist, so on return only the missing data is requested.
+            SensorService.MessageReceivedEvent -= Bluetooth_MessageReceivedEvent;
+            // Copies this page's incoming parameters into the outgoing set without overwriting
+            // keys the caller already set.
+            foreach (var p in NavigationParameters)
+            {
+                if (!parameters.ContainsKey(p.Key))
+                {
+                    parameters.Add(p.Key, p.Value);
+                }
+            }
+        }
+
+        public void OnNavigatedTo(INavigationParameters parameters)
+        {
+            NavigationParameters = parameters;
+            SensorService.MessageReceivedEvent += Bluetooth_MessageReceivedEvent;
+            UpdateActivity();
+            // The chain starts only while something is still missing; coming back after everything
+            // has loaded sends no requests.
+            if(IsActivity)
+            {
+                Bluetooth_MessageReceivedEvent(this, new SensorMessageEventArgs(SensorBLEMessageID.MSG_ID_GET_PROFILE));
+            }
+        }
+    }
+}

@@ -1,0 +1,17 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace GARRIVAN.Sensor.Views.Pages
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class AccountSettingsPage : ContentPage
+    {
+        /// <summary>
+        /// Code-behind only loads the XAML; field validation and commands come through bindings.
+        /// </summary>
+        public AccountSettingsPage()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,6 @@
+namespace GARRIVAN.Sensor.Views.Pages
+{
+    public partial class AccountSettingsPage
+    {
+    }
+}
