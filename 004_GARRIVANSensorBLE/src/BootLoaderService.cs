@@ -107,11 +107,11 @@ namespace GARRIVAN.Sensor.BLE
             val.Add(3); // Op code
             val.AddRange(BitConverter.GetBytes(dataLen));
 
-            if (Device.ProfileType == ProfileType.Flow)
+            if (Device.ProfileType == ProfileType.FSP)
             {
                 val.AddRange(BitConverter.GetBytes(0x08002C00u));
             }
-            else if (Device.ProfileType == ProfileType.Pressure)
+            else if (Device.ProfileType == ProfileType.FDP)
             {
                 val.AddRange(BitConverter.GetBytes(0x08008000u));
             }

@@ -133,7 +133,7 @@ namespace GARRIVAN.Sensor.BLE
         {
             // The request byte depends on profile type: 0x01 for Default, 0x16 otherwise.
             var deviceTypeId = 0x16;
-            if (Device.ProfileType == ProfileType.Default)
+            if (Device.ProfileType == ProfileType.FSP)
                 deviceTypeId = 0x01;
 
             var messageBytes = GenerateMessage(SensorBLEMessageID.RequestMessage, new byte[] { (byte)deviceTypeId });
