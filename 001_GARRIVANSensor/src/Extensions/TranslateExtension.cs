@@ -48,7 +48,7 @@ namespace GARRIVAN.Sensor.Extensions
             // itself instead.
             try
             {
-                var resourceManager = new ResourceManager(_resourceName, (Application.Current as App)?.GetType().Assembly);
+                var resourceManager = Resources.Translations.AppResources.ResourceManager;
 
                 var translateText = resourceManager.GetString(_text, _ci);
 
