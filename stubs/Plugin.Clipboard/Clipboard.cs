@@ -1,0 +1,25 @@
+// Stand-in for Plugin.Clipboard: the phone's clipboard, kept in memory.
+using System.Threading.Tasks;
+
+namespace Plugin.Clipboard
+{
+    public interface IClipboard
+    {
+        void SetText(string text);
+        Task<string> GetTextAsync();
+    }
+
+    public static class CrossClipboard
+    {
+        public static IClipboard Current { get; } = new Clipboard();
+
+        class Clipboard : IClipboard
+        {
+            string _text;
+
+            public void SetText(string text) => _text = text;
+
+            public Task<string> GetTextAsync() => Task.FromResult(_text);
+        }
+    }
+}
