@@ -2,12 +2,10 @@ using System;
 using Prism.Mvvm;
 using Prism.Navigation;
 using Xamarin.Forms;
-using Prism.Events;
 using GARRIVAN.Sensor.Models;
 using GARRIVAN.Sensor.Services;
 using GARRIVAN.Sensor.Resources.Translations;
 using GARRIVAN.Sensor.ViewModels.Base;
-using GARRIVAN.Sensor.Interfaces;
 using GARRIVAN.Sensor.Helpers;
 using Xamarin.Essentials;
 

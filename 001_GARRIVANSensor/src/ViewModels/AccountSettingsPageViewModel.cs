@@ -5,7 +5,6 @@ using System.Windows.Input;
 using Prism.Mvvm;
 using Prism.Navigation;
 using Xamarin.Forms;
-using Prism.Events;
 using GARRIVAN.Sensor.Models;
 using GARRIVAN.Sensor.Services;
 using GARRIVAN.Sensor.Resources.Translations;

@@ -7,7 +7,6 @@ using System.Windows.Input;
 using Prism.Mvvm;
 using Prism.Navigation;
 using Xamarin.Forms;
-using Prism.Events;
 using GARRIVAN.Sensor.Models;
 using GARRIVAN.Sensor.Services;
 using GARRIVAN.Sensor.Resources.Translations;
@@ -74,13 +73,12 @@ namespace GARRIVAN.Sensor.ViewModels
             // The constructor reads SensorService.Device, so a device must be selected before this
             // page is built. A null Device throws on the DeviceType checks.
             Device = SensorService.Device;
-            // The UPC settings link is shown only for ONSET and ONSET2 devices.
-            IsUPCShown = Device.DeviceType == DeviceType.ONSET || Device.DeviceType == DeviceType.ONSET2;
+            // The UPC settings link is shown for every device.
+            IsUPCShown = true;
 
            
-            // These are the device types that show the zero-cross calibration link.
-            List<DeviceType> zeroCrossCalibrationDeviceTypes = new List<DeviceType>() { DeviceType.CTDO, DeviceType.CTDR, DeviceType.CTDP, DeviceType.CTDT, DeviceType.SALINITY, DeviceType.OXPRO };
-            IsZeroCrossCalibrationShown = zeroCrossCalibrationDeviceTypes.Contains(Device.DeviceType);
+            // Every device shows the zero-cross calibration link.
+            IsZeroCrossCalibrationShown = true;
          }
 
         private async Task NavigateToUPC()
@@ -114,7 +112,7 @@ namespace GARRIVAN.Sensor.ViewModels
             if (IsUPCShown)
             {
                 // UPC gain is requested only for device types that show the UPC link.
-                await SensorService.RequestData(SensorBLEMessageID.GetUPCGain);
+                await SensorService.RequestData(SensorBLEMessageID.DeviceUPCCode);
             }
          }
         #endregion

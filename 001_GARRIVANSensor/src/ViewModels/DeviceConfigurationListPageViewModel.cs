@@ -5,7 +5,7 @@ using GARRIVAN.Sensor.Models;
 using GARRIVAN.Sensor.Resources.Translations;
 using GARRIVAN.Sensor.Services;
 using GARRIVAN.Sensor.ViewModels.Base;
-using GARRIVAN.Sensor.Views;
+using GARRIVAN.Sensor.Views.Pages;
 using Prism.Navigation;
 using System.Collections.Generic;
 using System.Windows.Input;
@@ -74,7 +74,7 @@ namespace GARRIVAN.Sensor.ViewModels
         {
             var navParams = new NavigationParameters();
             // TOF devices use a different page for the general configuration section.
-            if (Device.ProfileType == ProfileType.TOF && path.Equals(nameof(DeviceConfigurationPage)))
+            if (Device.ProfileType == ProfileType.FDP && path.Equals(nameof(DeviceConfigurationPage)))
             {
                 path = nameof(DeviceConfigurationFDPPage);
             }
@@ -91,43 +91,37 @@ namespace GARRIVAN.Sensor.ViewModels
         {
             switch (e.Type)
             {
-                case SensorBLEMessageID.GetProfile:
+                case SensorBLEMessageID.FSPSensorConfigurationInfo:
                     Device.Profile.Name = Device.Name;
                     Device.Profile.ChangedProperties.Clear();
                     profileReceived = true;
                     break;
-                case SensorBLEMessageID.SwitchProfile:
+                case SensorBLEMessageID.FDPSensorConfigurationInfo:
                     Device.Profile.Name = Device.Name;
                     Device.Profile.ChangedProperties.Clear();
                     profileReceived = true;
                     // After a profile switch a ChangeParam with 0x0003 follows, and the chain
                     // continues below.
-                    await SensorService.SendMessage(SensorBLEMessageID.ChangeParam, 0x0003);
+                    await SensorService.SendMessage(SensorBLEMessageID.EnableAutoNotification, 0x0003);
                     break;
-                case SensorBLEMessageID.DEVICE_PARAMS:
+                case SensorBLEMessageID.FSPDeviceParameters:
                     deviceParamsReceived = true;
                     break;
-                case SensorBLEMessageID.MSG_ID_CD_PARAMS:
+                case SensorBLEMessageID.CDConfigurationInfo:
                     Device.Profile.ChangedProperties.Clear();
                     cdParamsReceived = true;
                     Device.CDSupport = true;
                     break;
-                case SensorBLEMessageID.TESTMODE_PARAMS:
+                case SensorBLEMessageID.TestMode:
                     testModeReceived = true;
                     break;
                 // Load level and light level replies return here without requesting anything more,
                 // because both are requested together in one pass below.
-                case SensorBLEMessageID.DEVICE_LOAD_LEVEL_1_10:
+                case SensorBLEMessageID.LoadLevel:
                     loadLevelReceived = true;
-                    // For these device types the current dimmer level is written straight back to
-                    // the device once its load level has been read.
-                    if(Device.DeviceType == DeviceType.LampMyGateway || device.DeviceType == DeviceType.LampBase)
-                    {
-                        await SensorService.SendMessage(SensorBLEMessageID.DEVICE_LOAD_LEVEL_1_10, Device.DimmerLevel);
-                    }
                     UpdateActivity();
                     return;
-                case SensorBLEMessageID.GET_LIGHT_SENSOR_LEVEL:
+                case SensorBLEMessageID.LightSensorLevel:
                     lightSensorLevelReceived = true;
                     UpdateActivity();
                     return;
@@ -156,7 +150,7 @@ namespace GARRIVAN.Sensor.ViewModels
             {
                 try
                 {
-                    await SensorService.RequestData(SensorBLEMessageID.DEVICE_PARAMS);
+                    await SensorService.RequestData(SensorBLEMessageID.FSPDeviceParameters);
                 }
                 catch (System.Exception ex)
                 {
@@ -172,7 +166,7 @@ namespace GARRIVAN.Sensor.ViewModels
             {
                 try
                 {
-                    await SensorService.RequestData(SensorBLEMessageID.TESTMODE_PARAMS);
+                    await SensorService.RequestData(SensorBLEMessageID.TestMode);
                 }
                 catch (System.Exception ex)
                 {
@@ -188,7 +182,7 @@ namespace GARRIVAN.Sensor.ViewModels
             {
                 try
                 {
-                    await SensorService.RequestData(SensorBLEMessageID.MSG_ID_CD_PARAMS);
+                    await SensorService.RequestData(SensorBLEMessageID.CDConfigurationInfo);
                     // If no CD params reply arrives within 5 seconds the device is treated as
                     // lacking continuous dimming, and the chain is resumed with an Unknown message
                     // so it moves on to the load level.
@@ -201,7 +195,7 @@ namespace GARRIVAN.Sensor.ViewModels
                         {
                             cdParamsReceived = true;
                             Device.CDSupport = false;
-                            Bluetooth_MessageReceivedEvent(this, new SensorMessageEventArgs(SensorBLEMessageID.Unknown));
+                            Bluetooth_MessageReceivedEvent(this, new SensorMessageEventArgs(SensorBLEMessageID.RequestMessage));
                         }
                     });
                 }
@@ -221,7 +215,7 @@ namespace GARRIVAN.Sensor.ViewModels
             {
                 try
                 {
-                    await SensorService.RequestData(SensorBLEMessageID.DEVICE_LOAD_LEVEL_1_10);
+                    await SensorService.RequestData(SensorBLEMessageID.LoadLevel);
                 }
                 catch (System.Exception ex)
                 {
@@ -236,7 +230,7 @@ namespace GARRIVAN.Sensor.ViewModels
             {
                 try
                 {
-                    await SensorService.RequestData(SensorBLEMessageID.GET_LIGHT_SENSOR_LEVEL);
+                    await SensorService.RequestData(SensorBLEMessageID.LightSensorLevel);
                 }
                 catch (System.Exception ex)
                 {
@@ -292,7 +286,7 @@ namespace GARRIVAN.Sensor.ViewModels
             // has loaded sends no requests.
             if(IsActivity)
             {
-                Bluetooth_MessageReceivedEvent(this, new SensorMessageEventArgs(SensorBLEMessageID.MSG_ID_GET_PROFILE));
+                Bluetooth_MessageReceivedEvent(this, new SensorMessageEventArgs(SensorBLEMessageID.RequestMessage));
             }
         }
     }

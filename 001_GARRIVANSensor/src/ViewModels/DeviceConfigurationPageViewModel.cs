@@ -251,8 +251,8 @@ namespace GARRIVAN.Sensor.ViewModels
                 await SensorService.UploadProfile(ConnectedDevice.Profile, ConnectedDevice.CDSupport);
                 // Levels and faults are requested after the upload so the device state reflects
                 // the new profile.
-                await SensorService.RequestData(SensorBLEMessageID.Levels);
-                await SensorService.RequestData(SensorBLEMessageID.Faults);
+                await SensorService.RequestData(SensorBLEMessageID.LoadLevel);
+                await SensorService.RequestData(SensorBLEMessageID.LightSensorLevel);
             }
             catch (Exception)
             {

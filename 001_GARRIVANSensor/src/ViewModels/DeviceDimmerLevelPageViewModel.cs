@@ -90,7 +90,7 @@ namespace GARRIVAN.Sensor.ViewModels
             try
             {
                 // Sends the chosen flash count as an Identify message to the connected unit.
-                await SensorService.SendMessage(SensorBLEMessageID.Identify, _flashSliderValue);
+                await SensorService.SendMessage(SensorBLEMessageID.LoadFlash, _flashSliderValue);
             }
             catch (Exception)
             {
@@ -162,7 +162,7 @@ namespace GARRIVAN.Sensor.ViewModels
                     {
                         // Send the command to the Bluetooth device
                         IsActivity = true;
-                        await SensorService.SendMessage(SensorBLEMessageID.Dimmer, LevelSliderValue);
+                        await SensorService.SendMessage(SensorBLEMessageID.LoadLevel, LevelSliderValue);
                     }
                     catch (Exception)
                     {

@@ -111,9 +111,9 @@ namespace GARRIVAN.Sensor.ViewModels
         /// </summary>
         ObservableCollection<Profile> FilterProfileTypeList(ProfileType type)
         {
-            if (type == ProfileType.FirmwareProfile)
+            if (type == ProfileType.FSP)
                 return new ObservableCollection<Profile>(FSPList);
-            if (type == ProfileType.DataProfile)
+            if (type == ProfileType.FDP)
                 return new ObservableCollection<Profile>(FDPList);
             return new ObservableCollection<Profile>();
         }
@@ -129,7 +129,7 @@ namespace GARRIVAN.Sensor.ViewModels
             // the profile. Any other type does nothing.
             switch (SelectedProfileType)
             {
-                case ProfileType.FirmwareProfile:
+                case ProfileType.FSP:
                     NavigationParameters paramOne = new NavigationParameters();
                     paramOne.Add("Profile", profile);
                     // Pending changes are cleared before navigating, so the settings page starts
@@ -137,7 +137,7 @@ namespace GARRIVAN.Sensor.ViewModels
                     profile.ChangedProperties.Clear();
                     await NavigationService.NavigateAsync("ProfileSettingsPage", paramOne);
                     break;
-                case ProfileType.DataProfile:
+                case ProfileType.FDP:
                     NavigationParameters paramTwo = new NavigationParameters();
                     paramTwo.Add("Profile", profile);
                     profile.ChangedProperties.Clear();
@@ -216,7 +216,7 @@ namespace GARRIVAN.Sensor.ViewModels
             FSPList = masterList.OfType<FSPProfile>().ToList();
             FDPList = masterList.OfType<FDPProfile>().ToList();
 
-            ProfileTypeList = new ObservableCollection<ProfileType>() { ProfileType.FirmwareProfile, ProfileType.DataProfile };
+            ProfileTypeList = new ObservableCollection<ProfileType>() { ProfileType.FSP, ProfileType.FDP };
 
             if (parameters.ContainsKey("ProfileType"))
             {
@@ -224,7 +224,7 @@ namespace GARRIVAN.Sensor.ViewModels
             }
             else 
             {
-                SelectedProfileType = ProfileType.FirmwareProfile;
+                SelectedProfileType = ProfileType.FSP;
             }
 
             // This repeats the filtering the SelectedProfileType setter already did. With no

@@ -68,7 +68,7 @@ namespace GARRIVAN.Sensor.ViewModels
             int testModeTime = (int)(SliderValue * 60);
             try
             {
-                await SensorService.SendMessage(SensorBLEMessageID.Snooze, testModeTime);
+                await SensorService.SendMessage(SensorBLEMessageID.TestMode, testModeTime);
             }
             catch(Exception)
             {

@@ -2,7 +2,6 @@ using System;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Xamarin.Forms;
-using Prism.Commands;
 using Prism.Mvvm;
 using Prism.Navigation;
 using GARRIVAN.Sensor.FileService;

@@ -3,7 +3,6 @@ using System.Collections.ObjectModel;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Xamarin.Forms;
-using Prism.Commands;
 using Prism.Mvvm;
 using Prism.Navigation;
 using GARRIVAN.Sensor.FileService;

@@ -1,6 +1,5 @@
 using Prism.Mvvm;
 using Prism.Navigation;
-using Prism.Services;
 using System.Threading.Tasks;
 using System;
 using GARRIVAN.Sensor.Resources.Translations;
@@ -136,7 +135,7 @@ namespace GARRIVAN.Sensor.ViewModels
         {
             // The integer slider value is sent as is, with no scaling, unlike the Profile-based
             // page which multiplies by 10.
-            await SensorService.SendMessage(SensorBLEMessageID.TestLevel, SliderValue);
+            await SensorService.SendMessage(SensorBLEMessageID.LoadLevel, SliderValue);
         }
         #endregion
         #region ------ Override Methods ------

@@ -1,6 +1,5 @@
 using Prism.Mvvm;
 using Prism.Navigation;
-using Prism.Services;
 using System.Threading.Tasks;
 using System;
 using GARRIVAN.Sensor.Resources.Translations;
@@ -120,7 +119,7 @@ namespace GARRIVAN.Sensor.ViewModels
         /// </summary>
         private async Task TestLevel()
         {
-            await SensorService.SendMessage(SensorBLEMessageID.TestLevel, (int)(SliderValue * 10));
+            await SensorService.SendMessage(SensorBLEMessageID.LoadLevel, (int)(SliderValue * 10));
         }
         #endregion
 

@@ -1,6 +1,5 @@
 using Prism.Mvvm;
 using Prism.Navigation;
-using Prism.Services;
 using System.Threading.Tasks;
 using System;
 using GARRIVAN.Sensor.Resources.Translations;

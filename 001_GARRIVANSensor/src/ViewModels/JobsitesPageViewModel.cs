@@ -67,7 +67,7 @@ namespace GARRIVAN.Sensor.ViewModels
 
         async Task CreateNewTapped()
         {
-            await NavigationService.NavigateAsync(nameof(Views.NewJobsitePage));
+            await NavigationService.NavigateAsync(nameof(Views.Pages.NewJobsitePage));
         }
 
         async Task JobsiteClicked(Jobsite jobsite)
@@ -75,7 +75,7 @@ namespace GARRIVAN.Sensor.ViewModels
             var navigationParams = new NavigationParameters();
             navigationParams.Add("Jobsite", jobsite);
 
-            await NavigationService.NavigateAsync(nameof(Views.JobsiteSettingsPage), navigationParams);
+            await NavigationService.NavigateAsync(nameof(Views.Pages.JobsiteSettingsPage), navigationParams);
         }
 
         async Task RemoveJobsite(Jobsite jobsite)

@@ -71,8 +71,8 @@ namespace GARRIVAN.Sensor.ViewModels
             LanguageList = new ObservableCollection<Language>()
             {
                 new Language { Name = LanguageName.English },
-                new Language { Name = LanguageName.Japanese },
-                new Language { Name = LanguageName.Russian }
+                new Language { Name = LanguageName.Español },
+                new Language { Name = LanguageName.Français }
             };
         }
     }

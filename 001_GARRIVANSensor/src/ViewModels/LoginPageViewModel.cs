@@ -3,7 +3,6 @@ using GARRIVAN.Sensor.Helpers;
 using GARRIVAN.Sensor.Resources.Translations;
 using GARRIVAN.Sensor.Services;
 using GARRIVAN.Sensor.ViewModels.Base;
-using Prism.Logging;
 using Prism.Navigation;
 using System;
 using System.Threading.Tasks;
@@ -105,14 +104,14 @@ namespace GARRIVAN.Sensor.ViewModels
         async Task NavigateToRegistration()
         {
             IsActivity = true;
-            await NavigationService.NavigateAsync(nameof(Views.RegistrationPage));
+            await NavigationService.NavigateAsync(nameof(Views.Pages.RegistrationPage));
             IsActivity = false;
         }
 
         async Task NavigateToForgotPassword()
         {
             IsActivity = true;
-            await NavigationService.NavigateAsync(nameof(Views.ForgotPasswordPage));
+            await NavigationService.NavigateAsync(nameof(Views.Pages.ForgotPasswordPage));
             IsActivity = false;
         }
 

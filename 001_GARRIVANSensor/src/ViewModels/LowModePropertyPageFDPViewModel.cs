@@ -157,7 +157,7 @@ namespace GARRIVAN.Sensor.ViewModels
         {
             // The whole-number level is sent as it is, using the same message id as the non-FDP
             // page.
-            await SensorService.SendMessage(SensorBLEMessageID.FlowRateFSP, SliderValue);
+            await SensorService.SendMessage(SensorBLEMessageID.LoadLevel, SliderValue);
         }
 
         public void OnNavigatedFrom(INavigationParameters parameters)

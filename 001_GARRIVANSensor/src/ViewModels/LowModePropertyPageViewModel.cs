@@ -161,7 +161,7 @@ namespace GARRIVAN.Sensor.ViewModels
         {
             // The level is sent in tenths: 1.4 becomes 14. The cast truncates, so a drifted 1.3999
             // would send 13.
-            await SensorService.SendMessage(SensorBLEMessageID.FlowRateFSP, (int)(SliderValue*10));
+            await SensorService.SendMessage(SensorBLEMessageID.LoadLevel, (int)(SliderValue*10));
         }
 
         public void OnNavigatedFrom(INavigationParameters parameters)

@@ -45,22 +45,22 @@ namespace GARRIVAN.Sensor.ViewModels
 
         async Task NavigateToSettingsPage()
         {
-            await NavigationService.NavigateAsync(nameof(Views.SettingsPage));
+            await NavigationService.NavigateAsync(nameof(Views.Pages.SettingsPage));
         }
 
         async Task NavigateToDeviceProfilePage()
         {
-            await NavigationService.NavigateAsync(nameof(Views.DeviceProfilePage));
+            await NavigationService.NavigateAsync(nameof(Views.Pages.DeviceProfilePage));
         }
 
         async Task NavigateToJobsitesPage()
         {
-            await NavigationService.NavigateAsync(nameof(Views.JobsitesPage));
+            await NavigationService.NavigateAsync(nameof(Views.Pages.JobsitesPage));
         }
 
         async Task NavigateToDeviceDiscoveryPage()
         {
-            await NavigationService.NavigateAsync(nameof(Views.DeviceDiscoveryPage));
+            await NavigationService.NavigateAsync(nameof(Views.Pages.DeviceDiscoveryPage));
         }
 
         #region Navigation

@@ -3,7 +3,7 @@ using GARRIVAN.Sensor.Models;
 using GARRIVAN.Sensor.Resources.Translations;
 using GARRIVAN.Sensor.Services;
 using GARRIVAN.Sensor.ViewModels.Base;
-using GARRIVAN.Sensor.Views;
+using GARRIVAN.Sensor.Views.Pages;
 using Prism.Navigation;
 using System;
 using System.Threading.Tasks;

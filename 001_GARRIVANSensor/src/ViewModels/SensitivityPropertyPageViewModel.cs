@@ -116,11 +116,11 @@ namespace GARRIVAN.Sensor.ViewModels
             this.profileService = profileService;
             SensitivityOptions = new List<Sensitivity>
             {
-                Sensitivity.Ultra,
+                Sensitivity.OnFix,
                 Sensitivity.High,
                 Sensitivity.Medium,
                 Sensitivity.Low,
-                Sensitivity.None
+                Sensitivity.OffFix
             };
         }
     }

@@ -6,7 +6,6 @@ using GARRIVAN.Sensor.Services;
 using GARRIVAN.Sensor.Views;
 using GARRIVAN.Sensor.ViewModels.Base;
 using Prism.Navigation;
-using Prism.Services;
 using System;
 using System.Linq;
 using System.Threading.Tasks;

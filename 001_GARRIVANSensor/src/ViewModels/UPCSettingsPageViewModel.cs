@@ -77,7 +77,7 @@ namespace GARRIVAN.Sensor.ViewModels
             IsActivity = true;
             // SelectedUPC is null when the device's code is not in the list or none was chosen,
             // and this line then throws.
-            await SensorService.SendMessage(SensorBLEMessageID.UPC, SelectedUPC.Bytes);
+            await SensorService.SendMessage(SensorBLEMessageID.DeviceUPCCode, SelectedUPC.Bytes);
             IsActivity = false;
         }
 
@@ -86,7 +86,7 @@ namespace GARRIVAN.Sensor.ViewModels
             IsActivity = true;
             // Only requests the value; this method does not update Device.UPC or SelectedUPC from
             // the reply.
-            await SensorService.RequestData(SensorBLEMessageID.UPC);
+            await SensorService.RequestData(SensorBLEMessageID.DeviceUPCCode);
             IsActivity = false;
         }
 

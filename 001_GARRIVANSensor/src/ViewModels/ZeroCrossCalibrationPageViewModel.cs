@@ -58,7 +58,7 @@ namespace GARRIVAN.Sensor.ViewModels
             IsActivity = true;
             // The payload is the three ASCII bytes 'R', 'M', 'A' sent with the calibration message
             // ID.
-            await SensorService.SendMessage(SensorBLEMessageID.CAL_ZERO_CROSSING, new byte[]{ (byte)'R',(byte)'M',(byte)'A' });
+            await SensorService.SendMessage(SensorBLEMessageID.SensorZeroCrossingCalibration, new byte[]{ (byte)'R',(byte)'M',(byte)'A' });
             IsActivity = false;
         }
 

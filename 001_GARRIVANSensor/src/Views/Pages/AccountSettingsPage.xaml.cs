@@ -1,10 +1,6 @@
-using GARRIVAN.Sensor.Views.Popups;
-using Prism.Common;
 using Prism.Ioc;
-using Prism.Modularity;
 using Prism.Mvvm;
 using Prism.Navigation;
-using Rg.Plugins.Popup.Extensions;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -13,6 +9,9 @@ namespace GARRIVAN.Sensor.Views.Pages
 	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class AccountSettingsPage : ContentPage
 	{
+		/// <summary>
+		/// Code-behind only loads the XAML; field validation and commands come through bindings.
+		/// </summary>
 		public AccountSettingsPage()
 		{
 			// Builds the layout from the compiled XAML; named elements stay null until this runs.

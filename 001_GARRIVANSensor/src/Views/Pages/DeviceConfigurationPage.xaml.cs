@@ -1,13 +1,9 @@
-using GARRIVAN.Sensor.API.Utility;
-using GARRIVAN.Sensor.BLE.Events;
+using GARRIVAN.Sensor.BLE.EventArgs;
 using Microsoft.Extensions.Logging;
-using Prism.Events;
 using Prism.Navigation;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using XmlModel;
-using XmlModel.Common;
 
 namespace GARRIVAN.Sensor.Views.Pages
 {

@@ -3,7 +3,6 @@ using Xamarin.Forms.Xaml;
 
 namespace GARRIVAN.Sensor.Views.Pages
 {
-    using Abstractions;
     using ViewModels;
 
     [XamlCompilation(XamlCompilationOptions.Compile)]

@@ -1,5 +1,6 @@
 using System.CodeDom.Compiler;
 using Xamarin.Forms;
+using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 
 namespace GARRIVAN.Sensor.Views.Pages

@@ -10,7 +10,7 @@ namespace GARRIVAN.Sensor.Views.Pages
         {
             InitializeComponent();
             // Keeps the layout inside the iOS safe area; other platforms ignore this.
-            Page.SetUseSafeArea(On<Xamarin.Forms.PlatformConfiguration.iOS>(), true);
+            On<Xamarin.Forms.PlatformConfiguration.iOS>().SetUseSafeArea(true);
         }
     }
 }

@@ -1,4 +1,3 @@
-using GARRIVAN.Sensor.ViewModels.Pages;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -1,4 +1,3 @@
-using GARRIVAN.Sensor.ViewModels.Pages;
 using Microsoft.Extensions.Logging;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration;

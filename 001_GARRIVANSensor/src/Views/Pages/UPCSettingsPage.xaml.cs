@@ -1,7 +1,6 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using GARRIVAN.Sensor.ViewModels;
-using Prism.Services;
 using GARRIVAN.Sensor.Helpers;
 using System.Linq.Expressions;
 

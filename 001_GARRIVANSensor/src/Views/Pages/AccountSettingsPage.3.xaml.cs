@@ -1,6 +1,0 @@
-namespace GARRIVAN.Sensor.Views.Pages
-{
-    public partial class AccountSettingsPage
-    {
-    }
-}
