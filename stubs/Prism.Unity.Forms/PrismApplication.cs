@@ -4,6 +4,7 @@ using System;
 using System.Linq;
 using Prism.Ioc;
 using Unity;
+using Unity.Injection;
 using Unity.Resolution;
 
 namespace Prism.Unity
@@ -43,9 +44,16 @@ namespace Prism.Unity
             return this;
         }
 
+        /// <summary>
+        /// A page registered for navigation is made with its parameterless constructor where it
+        /// has one (Unity would otherwise take NavigationPage(Page root) and give it a blank root).
+        /// </summary>
         public IContainerRegistry Register(Type from, Type to, string name)
         {
-            Instance.RegisterType(from, to, name);
+            if (to.GetConstructor(Type.EmptyTypes) != null)
+                Instance.RegisterType(from, to, name, new InjectionConstructor());
+            else
+                Instance.RegisterType(from, to, name);
             return this;
         }
 
