@@ -254,11 +254,12 @@ namespace GARRIVAN.Sensor.BLE
                             }
                             break;
 
-                        // Error codes are only logged; the state stays as it is and no further
-                        // block is sent.
+                        // An error code ends the update with the error event; no further block is
+                        // sent.
                         default:
                             string description = ParseError(errorCode);
                             Logger?.LogInformation("BLE: Firmware Update Error: {0} - {1}", errorCode.ToString("X"), description);
+                            await BreakFirmwareUpdate();
                             break;
                     }
                 }

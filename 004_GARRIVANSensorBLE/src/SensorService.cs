@@ -444,7 +444,7 @@ namespace GARRIVAN.Sensor.BLE
                     var index = 0;
                     var indexFound = false;
 
-                    // The loop does not stop early, so index ends at the last 0x00 in the payload.
+                    // The loop stops at the first 0x00 in the payload, where the name ends.
                     // If there is no zero byte, index stays 0.
                     for (int i = 0; i < payload.Length; i++)
                     {
@@ -452,6 +452,7 @@ namespace GARRIVAN.Sensor.BLE
                         {
                             index = i;
                             indexFound = true;
+                            break;
                         };
                     }
 
@@ -504,9 +505,8 @@ namespace GARRIVAN.Sensor.BLE
                         fdpProfile.TimeDelayDALISeconds = (payload[11] - (fdpProfile.TimeDelayDALIMinutes * 6)) * 10;
                     }
                     fdpProfile.TimeDelay10VMinutes = (int)payload[2];
-                    // Whether the 10 V delay is enabled also depends on the DALI minutes just
-                    // decoded, so this line must stay after the DALI block.
-                    fdpProfile.TimeDelay10VEnabled = fdpProfile.TimeDelay10VMinutes > 0 && (fdpProfile.TimeDelayDALIMinutes <= 30);
+                    // The 10 V delay is enabled for 1 to 30 minutes, the 10 V maximum.
+                    fdpProfile.TimeDelay10VEnabled = fdpProfile.TimeDelay10VMinutes > 0 && (fdpProfile.TimeDelay10VMinutes <= 30);
                     fdpProfile.CutOffEnabled = payload[3] != 0;
                     if (fdpProfile.CutOffEnabled)
                     {
@@ -662,8 +662,8 @@ namespace GARRIVAN.Sensor.BLE
 
         private async Task UploadFSPProfile(FSPProfile profile)
         {
-            var highLevel = (byte)(profile.HighMode * 10);
-            var lowLevel = (byte)(profile.LowModeEnabled ? profile.LowMode * 10 : 0xff);
+            var highLevel = (byte)Math.Round(profile.HighMode * 10);
+            var lowLevel = (byte)(profile.LowModeEnabled ? Math.Round(profile.LowMode * 10) : 0xff);
             var timeDelay = (byte)profile.TimeDelay;
             byte cut_off;
             if (!profile.CutOffEnabled)
@@ -770,10 +770,10 @@ namespace GARRIVAN.Sensor.BLE
             var dayUnoccupiedTargetLightLevel = profile.DayUnoccupiedTargetLightLevelEnabled ? (byte)profile.DayUnoccupiedTargetLightLevel : (byte)0xff;
             // The fixed level is sent as 0 when the light-level target is used, and the light
             // level is sent as 0xFF otherwise. This mirrors the CDConfigurationInfo decode.
-            var dayUnoccupiedTargetFixedLevel = profile.DayUnoccupiedTargetLightLevelEnabled ? (byte)0 : (byte)(profile.DayUnoccupiedTargetFixedLevel * 10);
+            var dayUnoccupiedTargetFixedLevel = profile.DayUnoccupiedTargetLightLevelEnabled ? (byte)0 : (byte)Math.Round(profile.DayUnoccupiedTargetFixedLevel * 10);
             var dayUnoccupiedCutOffTime = profile.DayUnoccupiedCutOffEnabled ? (byte)profile.DayUnoccupiedCutOffMinutes : (byte)0;
             var nightUnoccupiedTargetLightLevel = profile.NightUnoccupiedTargetLightLevelEnabled ? (byte)profile.NightUnoccupiedTargetLightLevel : (byte)0xff;
-            var nightUnoccupiedTargetFixedLevel = profile.NightUnoccupiedTargetLightLevelEnabled ? (byte)0 : (byte)(profile.NightUnoccupiedTargetFixedLevel * 10);
+            var nightUnoccupiedTargetFixedLevel = profile.NightUnoccupiedTargetLightLevelEnabled ? (byte)0 : (byte)Math.Round(profile.NightUnoccupiedTargetFixedLevel * 10);
             var nightUnoccupiedCutOffTime = profile.NightUnoccupiedCutOffEnabled ? (byte)profile.NightUnoccupiedCutOffMinutes : (byte)0;
             var payload = new byte[] { (byte)(profile.ContinuousDimmingEnabled ? 1 : 0), (byte)profile.DayOccupiedTarget, (byte)profile.DayOccupiedTimeDelay, dayUnoccupiedTargetLightLevel, dayUnoccupiedTargetFixedLevel, dayUnoccupiedCutOffTime, (byte)profile.NightOccupiedTarget, (byte)profile.NightOccupiedTimeDelay, nightUnoccupiedTargetLightLevel, nightUnoccupiedTargetFixedLevel, nightUnoccupiedCutOffTime };
             var messageBytes = GenerateMessage(SensorBLEMessageID.CDConfigurationInfo, payload);

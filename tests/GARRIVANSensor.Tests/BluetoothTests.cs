@@ -1,0 +1,213 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using GARRIVAN.Sensor.BLE;
+using GARRIVAN.Sensor.BLE.Enum;
+using GARRIVAN.Sensor.BLE.EventArgs;
+using GARRIVAN.Sensor.BLE.Interface;
+using GARRIVAN.Sensor.Models;
+using Plugin.BLE;
+using Xunit;
+
+namespace GARRIVAN.Sensor.Tests
+{
+    /// <summary>
+    /// The Bluetooth layer as the app builds it (one BLEService shared by the sensor and boot-loader
+    /// services) against simulated sensors, a fresh adapter for each test.
+    /// </summary>
+    [Collection("Process")]
+    public class BluetoothTests : IDisposable
+    {
+        private readonly SimulatedSensor office = new SimulatedSensor(DeviceType.FSP301, "Office 1", continuousDimming: true);
+        private readonly SimulatedSensor hallway = new SimulatedSensor(DeviceType.FDP301, "Hallway 2");
+        private readonly SimulatedSensor stairs = new SimulatedSensor(DeviceType.FDP301SR, "Stairs", sensorMode: false);
+        private readonly byte[] image = Enumerable.Range(0, 300).Select(i => (byte)(i * 7)).ToArray();
+        private readonly IBLEService ble;
+        private readonly ISensorService sensor;
+        private readonly IBootLoaderService bootLoader;
+
+        public BluetoothTests()
+        {
+            CrossBluetoothLE.Current = new SimulatedBluetoothLE(new[] { office, hallway, stairs });
+            ble = BLEServiceBuilder.Create().Build();
+            sensor = SensorServiceBuilder.Create().WithBLEService(ble).Build();
+            bootLoader = BootLoaderServiceBuilder.Create().WithBLEService(ble).Build();
+        }
+
+        public void Dispose()
+        {
+            CrossBluetoothLE.Current = null;
+        }
+
+        [Fact]
+        public async Task ScanListsTheSensorsAndLoginChecksThePassword()
+        {
+            var found = new List<DiscoveredDevice>();
+            ble.DeviceDiscoveredEvent += (s, e) => found.Add(e.Device);
+            await ble.StartScan();
+
+            var fsp = found.Single(x => x.Name == "Office 1");
+            Assert.True(fsp.IsSensorMode);
+            Assert.Equal(ProfileType.FSP, fsp.ProfileType);
+            Assert.Equal(ProfileType.FDP, found.Single(x => x.Name == "Hallway 2").ProfileType);
+            Assert.True(found.Single(x => x.Name == "Stairs").IsBootLoaderMode);
+
+            await ble.Connect(fsp.Id);
+            Assert.Same(fsp, sensor.Device);
+            var refused = Next<SensorDeviceEventArgs>(h => sensor.AuthenticationChangedEvent += h);
+            await sensor.Authenticate("FSP124");
+            Assert.False((await refused).Device.IsAuthenticated);
+            var granted = Next<SensorDeviceEventArgs>(h => sensor.AuthenticationChangedEvent += h);
+            await sensor.Authenticate("FSP123");
+            Assert.True((await granted).Device.IsAuthenticated);
+        }
+
+        [Fact]
+        public async Task ReadsFspAndFdpConfiguration()
+        {
+            var fsp = await ConnectAndLogIn(office);
+            var fspReply = Reply(SensorBLEMessageID.FSPSensorConfigurationInfo);
+            await sensor.GetProfile();
+            await fspReply;
+            Assert.Equal(9.0, fsp.Profile.HighMode);
+            Assert.Equal(1.0, fsp.Profile.LowMode);
+            Assert.Equal(1, fsp.Profile.CutOffHours);
+            Assert.Equal(Sensitivity.High, fsp.Profile.Sensitivity);
+
+            var fdp = await ConnectAndLogIn(hallway);
+            var fdpReply = Reply(SensorBLEMessageID.FDPSensorConfigurationInfo);
+            await sensor.GetProfile();
+            await fdpReply;
+            var profile = (FDPProfile)fdp.Profile;
+            Assert.Equal(100, profile.HighModeFDP);
+            Assert.Equal(40, profile.LowModeFDP);
+            Assert.Equal(15, profile.TimeDelayDALIMinutes);
+            Assert.True(profile.FadeTimeExtended);
+        }
+
+        [Fact]
+        public async Task UploadedFspProfileWithContinuousDimmingReadsBack()
+        {
+            var fsp = await ConnectAndLogIn(office);
+            var changed = new FSPProfile
+            {
+                HighMode = 1, TimeDelay = 15, CutOffEnabled = true, CutOffMinutes = 30, Sensitivity = Sensitivity.Medium,
+                RampUpEnabled = true, RampUp = 12, ContinuousDimmingEnabled = true, DayOccupiedTarget = 40,
+                DayOccupiedTimeDelay = 10, DayUnoccupiedTargetFixedLevel = 2, NightUnoccupiedTargetLightLevelEnabled = true,
+                NightUnoccupiedTargetLightLevel = 50
+            };
+            // As the high-mode page's "more" button does: 1.5999999999999999.
+            for (var i = 0; i < 3; i++)
+                changed.HighMode += 0.2;
+
+            await sensor.UploadProfile(changed, true);
+            var cdReply = Reply(SensorBLEMessageID.CDConfigurationInfo);
+            await sensor.GetProfile();
+            await sensor.RequestData(SensorBLEMessageID.CDConfigurationInfo);
+            await cdReply;
+
+            var read = fsp.Profile;
+            Assert.Equal(1.6, read.HighMode);
+            Assert.False(read.LowModeEnabled);
+            Assert.Equal(new[] { 15, 0, 30, 12 }, new[] { read.TimeDelay, read.CutOffHours, read.CutOffMinutes, read.RampUp });
+            Assert.Equal(Sensitivity.Medium, read.Sensitivity);
+            Assert.True(read.ContinuousDimmingEnabled);
+            Assert.Equal(new[] { 40, 10, 50 }, new[] { read.DayOccupiedTarget, read.DayOccupiedTimeDelay, read.NightUnoccupiedTargetLightLevel });
+            Assert.Equal(2.0, read.DayUnoccupiedTargetFixedLevel);
+        }
+
+        [Fact]
+        public async Task UploadedFdpDelaysReadBackEachOnItsOwn()
+        {
+            var fdp = await ConnectAndLogIn(hallway);
+            var changed = new FDPProfile
+            {
+                HighModeFDP = 80, TimeDelay10VEnabled = true, TimeDelay10VMinutes = 5, TimeDelayDALIEnabled = true,
+                TimeDelayDALIMinutes = 35, TimeDelayDALISeconds = 20, CutOffEnabled = true, CutOffHours = 2,
+                FadeTimeExtended = true, FadeRate = 358
+            };
+
+            await sensor.UploadProfile(changed);
+            var reply = Reply(SensorBLEMessageID.FDPSensorConfigurationInfo);
+            await sensor.GetProfile();
+            await reply;
+
+            var read = (FDPProfile)fdp.Profile;
+            Assert.Equal(80, read.HighModeFDP);
+            Assert.False(read.LowModeEnabledFDP);
+            Assert.True(read.TimeDelay10VEnabled);
+            Assert.Equal(new[] { 5, 35, 20, 2 }, new[] { read.TimeDelay10VMinutes, read.TimeDelayDALIMinutes, read.TimeDelayDALISeconds, read.CutOffHours });
+        }
+
+        [Fact]
+        public async Task RenamedSensorAnswersWithItsNewName()
+        {
+            var fsp = await ConnectAndLogIn(office);
+            await sensor.ChangeName("Lab 3");
+            var reply = Reply(SensorBLEMessageID.DeviceName);
+            await sensor.RequestData(SensorBLEMessageID.DeviceName);
+            await reply;
+
+            Assert.Equal("Lab 3", fsp.Name);
+        }
+
+        [Fact]
+        public async Task FirmwareUpdateGoesThroughTheBootLoaderAndBack()
+        {
+            await ConnectAndLogIn(office);
+            bootLoader.BootLoaderConnectedEvent += async (s, e) => await bootLoader.UpdateFirmware(image);
+            var complete = Next<SensorDeviceEventArgs>(h => bootLoader.FirmwareUpdateCompleteEvent += h);
+
+            await sensor.RebootToBootLoader();
+            await complete;
+
+            // 19 blocks of 16 bytes, the last one padded with zeros.
+            Assert.Equal(image.Concat(new byte[4]), office.Firmware);
+            Assert.True(office.IsSensorMode);
+        }
+
+        [Fact]
+        public async Task UpdateTheBootLoaderRefusesEndsWithTheErrorEvent()
+        {
+            stairs.RefuseUpdateWith = 0xC7;
+            await ble.StartScan();
+            await ble.StopScan();
+            bootLoader.BootLoaderConnectedEvent += async (s, e) => await bootLoader.UpdateFirmware(image);
+            var failed = Next<SensorDeviceEventArgs>(h => bootLoader.FirmwareUpdateErrorEvent += h);
+
+            await ble.Connect(stairs.Id);
+            await failed;
+
+            Assert.Null(stairs.Firmware);
+            Assert.False(stairs.IsSensorMode);
+        }
+
+        private async Task<DiscoveredDevice> ConnectAndLogIn(SimulatedSensor unit)
+        {
+            await ble.StartScan();
+            await ble.StopScan();
+            await ble.Connect(unit.Id);
+            var login = Next<SensorDeviceEventArgs>(h => sensor.AuthenticationChangedEvent += h);
+            await sensor.Authenticate("FSP123");
+            Assert.True((await login).Device.IsAuthenticated);
+            return sensor.Device;
+        }
+
+        private Task<SensorMessageEventArgs> Reply(SensorBLEMessageID id)
+        {
+            return Next<SensorMessageEventArgs>(h => sensor.MessageReceivedEvent += h, e => e.Type == id);
+        }
+
+        private static Task<T> Next<T>(Action<EventHandler<T>> subscribe, Func<T, bool> match = null)
+        {
+            var seen = new TaskCompletionSource<T>(TaskCreationOptions.RunContinuationsAsynchronously);
+            subscribe((s, e) =>
+            {
+                if (match == null || match(e))
+                    seen.TrySetResult(e);
+            });
+            return seen.Task.WaitAsync(TimeSpan.FromSeconds(30));
+        }
+    }
+}
