@@ -15,6 +15,7 @@ using System.Reflection;
 using System.Text;
 using System.Threading;
 using Android.App;
+using Plugin.BLE;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Stopwatch = System.Diagnostics.Stopwatch;
@@ -60,6 +61,10 @@ namespace PhoneStandIn
         {
             _process = ActivityThread.Start();
             Popups.Clear();
+            // The new process gets its own Bluetooth adapter over the same sensors, which keep
+            // their state as real devices do.
+            if (CrossBluetoothLE.Current is SimulatedBluetoothLE bluetooth)
+                CrossBluetoothLE.Current = new SimulatedBluetoothLE(bluetooth.Sensors);
             _process.Looper.Crashed += _crashes.Enqueue;
             _process.Launch(_launcher);
             Settle();
