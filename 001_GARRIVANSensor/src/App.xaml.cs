@@ -16,6 +16,8 @@ using GARRIVAN.Sensor.Models;
 using Plugin.Multilingual;
 using Xamarin.Essentials;
 
+// Every XAML file is compiled at build time, also those whose class carries no attribute.
+[assembly: XamlCompilation(XamlCompilationOptions.Compile)]
 namespace GARRIVAN.Sensor
 {
     public partial class App : PrismApplication
