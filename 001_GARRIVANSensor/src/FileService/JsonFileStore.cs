@@ -12,7 +12,7 @@ namespace GARRIVAN.Sensor.FileService
     /// </summary>
     public abstract class JsonFileStore<T>
     {
-        static readonly JsonSerializerSettings JsonSettings = new JsonSerializerSettings { TypeNameHandling = TypeNameHandling.Auto };
+        static readonly JsonSerializerSettings JsonSettings = new JsonSerializerSettings { TypeNameHandling = TypeNameHandling.Auto, ObjectCreationHandling = ObjectCreationHandling.Replace };
 
         readonly object gate = new object();
         readonly string fileName;

@@ -382,7 +382,7 @@ namespace GARRIVAN.Sensor.ViewModels
                 // where SetProperty alone may not notify.
                 RaisePropertyChanged("Profile");
             }
-            else
+            else if (Profile == null)
             {
                 //create a new profile setting if none is present
                 Profile = CreateNewProfile();
