@@ -75,12 +75,130 @@ namespace GARRIVAN.Sensor.Tests
             Assert.DoesNotContain("(disabled)", screen);
         }
 
+        [Fact]
+        public void EachSettingOfBothFamiliesIsChangedSavedUploadedAndReadBack()
+        {
+            LoggedIn();
+            Connect("Office 1", "row: Configuration", "toggle SelectJobsiteSwitch");
+            Do("tap Configuration");
+            Edit("High mode", "slide PropertySlider 7");
+            Edit("Low mode", "slide PropertySlider 2");
+            Edit("Time delay", "slide PropertySlider 10");
+            Edit("Cut-off", "toggle CutOffHoursShownSwitch", "slide PropertySlider 30");
+            Edit("Sensitivity", "pick SensitivityPicker Medium");
+            Edit("Hold-off", "toggle HoldOffEnabledSwitch", "toggle HoldOffAutoManualSwitch", "slide PropertySlider 50");
+            Edit("Ramp up", "toggle RampUpEnabledSwitch", "slide PropertySlider 20");
+            Edit("Fade down", "toggle FadeDownEnabledSwitch", "slide PropertySlider 15");
+            Edit("Photocell", "toggle PhotoCellEnabledSwitch", "slide PropertySlider 100");
+            Edit("DayOccupiedTargetGARRIVANCell", "slide PropertySlider 60");
+            Edit("DayOccupiedTimeDelayGARRIVANCell", "slide PropertySlider 12");
+            Edit("DayUnoccupiedFixedLevelGARRIVANCell", "slide PropertySlider 3");
+            Edit("DayUnoccupiedCutOffGARRIVANCell", "toggle UnoccupiedCutOffEnableSwitch", "slide PropertySlider 20");
+            Edit("NightOccupiedTargetGARRIVANCell", "slide PropertySlider 40");
+            Edit("NightOccupiedTimeDelayGARRIVANCell", "slide PropertySlider 8");
+            Edit("NightUnoccupiedFixedLevelGARRIVANCell", "toggle IsFixedLevelSwitch", "slide PropertySlider 25");
+            Edit("NightUnoccupiedCutOffGARRIVANCell", "toggle UnoccupiedCutOffEnableSwitch", "slide PropertySlider 25");
+            Shows(Do("tap Upload"), "row: Configuration");
+            // Continuous dimming stays off on the sensor, so the app shows its defaults on the
+            // next connection: the sensor holds what was uploaded.
+            Assert.Equal(new byte[] { 0, 60, 12, 0xFF, 30, 20, 40, 8, 25, 0, 25 }, Bluetooth.Sensors[0].ContinuousDimming);
+            Do("back");
+            Connect("Office 1", "row: Configuration", "toggle SelectJobsiteSwitch");
+            Shows(Do("tap Configuration"), Row("High mode", "7.0 V"), Row("Low mode", "2.0 V"), Row("Time delay", "10 min"),
+                Row("Cut-off", "0 h 30 min"), Row("Sensitivity", "Medium"), Row("Hold-off", "50 fc"), Row("Ramp up", "20 s"),
+                Row("Fade down", "15 s"), Row("Photocell", "100 fc"));
+
+            Do("back", "back");
+            Connect("Hallway 2", "does not support continuous dimming", "toggle SelectJobsiteSwitch");
+            Do("tap Done", "tap Configuration");
+            Edit("High mode", "slide PropertySlider 80");
+            Edit("Low mode", "slide PropertySlider 30");
+            Edit("Time delay (DALI)", "slide PropertySlider 20");
+            Edit("Time delay (0-10 V)", "slide PropertySlider 12");
+            Edit("Fade time", "toggle FadeTimeExtendedSwitch", "pick FadeTimePicker 2");
+            Edit("Fade rate", "pick FadeRatePicker 89.4");
+            Edit("Cut-off", "slide PropertySlider 3");
+            Edit("Sensitivity", "pick SensitivityPicker Low");
+            Edit("Hold-off", "toggle HoldOffEnabledSwitch", "toggle HoldOffAutoManualSwitch", "slide PropertySlider 60");
+            Edit("Ramp up", "toggle RampUpEnabledSwitch", "slide PropertySlider 30");
+            Edit("Fade down", "toggle FadeDownEnabledSwitch", "slide PropertySlider 40");
+            Edit("Photocell", "toggle PhotoCellEnabledSwitch", "slide PropertySlider 200");
+            Do("tap Upload", "tap Done", "back");
+            Connect("Hallway 2", "does not support continuous dimming", "toggle SelectJobsiteSwitch");
+            Shows(Do("tap Done", "tap Configuration"), Row("High mode", "80%"), Row("Low mode", "30%"), Row("Time delay (DALI)", "20 min 0 s"),
+                Row("Time delay (0-10 V)", "12 min"), Row("Fade time", "2 s"), Row("Fade rate", "89.4"), Row("Cut-off", "3 h 0 min"),
+                Row("Sensitivity", "Low"), Row("Hold-off", "60 fc"), Row("Ramp up", "30 s"), Row("Fade down", "40 s"), Row("Photocell", "200 fc"));
+            Shows(Do("tap \"Fade time\""), "picker [FadeTimePicker]: 2\n");
+        }
+
+        [Fact]
+        public void RenamingSendsTheNameToTheSensorAndAnEmptyNameIsRefused()
+        {
+            LoggedIn();
+            Connect("Office 1", "row: Configuration", "toggle SelectJobsiteSwitch");
+            Do("tap Configuration", "tap EditNameButton", "type \"Device name\" \"\"");
+            Shows(Do("tap EditNameButton"), "The device name cannot be empty");
+            Assert.Equal("Office 1", Bluetooth.Sensors[0].Name);
+            Do("tap Done", "type \"Device name\" \"Lobby North Wing\"", "tap EditNameButton");
+            Assert.Equal("Lobby North", Bluetooth.Sensors[0].Name);
+            Shows(Do("back", "back", "tap Scan"), "row: Lobby North");
+        }
+
+        [Fact]
+        public void TestLevelOnTheHighModePageSetsTheLoadOfEitherFamily()
+        {
+            LoggedIn();
+            Connect("Office 1", "row: Configuration", "toggle SelectJobsiteSwitch");
+            Do("tap Configuration", "tap \"High mode\"", "slide PropertySlider 7", "tap \"Test level\"");
+            Assert.Equal(70, Bluetooth.Sensors[0].LoadLevel);
+            Do("tap Cancel", "back", "back");
+            Connect("Hallway 2", "does not support continuous dimming", "toggle SelectJobsiteSwitch");
+            Do("tap Done", "tap Configuration", "tap \"High mode\"", "slide PropertySlider 80", "tap \"Test level\"");
+            Assert.Equal(80, Bluetooth.Sensors[1].LoadLevel);
+        }
+
+        [Fact]
+        public void TheSensorsSettingsAreSavedAsANewProfileAndOverASavedOne()
+        {
+            LoggedIn();
+            Connect("Office 1", "row: Configuration", "toggle SelectJobsiteSwitch");
+            Do("tap Configuration", "tap Save", "tap \"Save as new\"", "type \"Profile name\" Offices", "tap Done", "tap Cancel");
+            Edit("High mode", "slide PropertySlider 6");
+            Shows(Do("tap Save"), "row: Offices");
+            Assert.Equal("Office 1", Title(Do("tap Offices")));
+            Shows(Do("back", "back", "back", "tap \"Device profiles\"", "tap Offices"), Row("High mode", "6.0 V"));
+        }
+
+        [Fact]
+        public void ASavedProfileIsUploadedToTheSensor()
+        {
+            LoggedIn();
+            Connect("Office 1", "row: Configuration", "toggle SelectJobsiteSwitch");
+            Do("tap Configuration");
+            Edit("High mode", "slide PropertySlider 6");
+            Do("tap Save", "tap \"Save as new\"", "type \"Profile name\" Offices", "tap Done", "tap Cancel", "back", "back");
+            Connect("Office 1", "row: Configuration", "toggle SelectJobsiteSwitch");
+            Assert.Equal(90, Bluetooth.Sensors[0].Configuration[0]);
+            Shows(Do("tap \"Upload profile\"", "tap Offices", "tap Upload"), "row: Configuration");
+            Assert.Equal(60, Bluetooth.Sensors[0].Configuration[0]);
+        }
+
         void LoggedIn()
         {
             Start();
             Register("ann@example.com", "Secret#123");
             LogIn("ann@example.com", "Secret#123");
         }
+
+        /// <summary>On the configuration page: opens the setting, changes it and saves it.</summary>
+        void Edit(string setting, params string[] changes)
+        {
+            Do($"tap \"{setting}\"");
+            Do(changes);
+            Do("tap Save");
+        }
+
+        static string Row(string setting, string value) => $"label: {setting}\n  label: {value}\n";
 
         /// <summary>
         /// From the main menu or the devices page: scans, taps the sensor, sets up the security page

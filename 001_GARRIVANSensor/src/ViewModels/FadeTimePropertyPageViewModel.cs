@@ -115,9 +115,9 @@ namespace GARRIVAN.Sensor.ViewModels
             {
                 Profile = parameters.GetValue<Models.FDPProfile>("Profile");
                 IsSwitchToggled = Profile.FadeTimeExtended;
-                // When extended fade is off, the picker starts from the default profile's fade
-                // time rather than the stored one.
-                SelectedOption = Profile.FadeTimeExtended ? Profile.FadeTime : Models.FDPProfile.DefaultProfile.FadeTime;
+                // When extended fade is off, the picker (shown only then) starts from the stored
+                // fade time; otherwise from the default profile's.
+                SelectedOption = !Profile.FadeTimeExtended ? Profile.FadeTime : Models.FDPProfile.DefaultProfile.FadeTime;
             }
 
             // An explicit "Title" wins; otherwise the profile name, or null when no profile
