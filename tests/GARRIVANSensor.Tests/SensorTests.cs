@@ -1,5 +1,4 @@
 using System.Diagnostics;
-using System.Linq;
 using System.Threading;
 using GARRIVAN.Sensor.Models;
 using GARRIVAN.Sensor.Views.Controls.SkiaControls;
@@ -40,8 +39,10 @@ namespace GARRIVAN.Sensor.Tests
                 new SimulatedSensor(DeviceType.FDP301SR, "Stairs", sensorMode: false)
             });
             LoggedIn();
-            Assert.Equal("Device security", Title(Do("tap \"Device discovery\"", "tap Scan", "tap \"Office 1\"")));
-            Assert.Equal("Update firmware", Title(Do("tap Cancel", "tap Scan", "tap Stairs")));
+            Do("tap \"Device discovery\"", "tap Scan", "tap \"Office 1\"");
+            Assert.Equal("Device security", Title(Until("Device security")));
+            Do("tap Cancel", "tap Scan", "tap Stairs");
+            Assert.Equal("Update firmware", Title(Until("Update firmware")));
         }
 
         [Fact]
@@ -210,6 +211,7 @@ namespace GARRIVAN.Sensor.Tests
             if (Title(Phone.Screen()) == "Main menu")
                 Do("tap \"Device discovery\"");
             Do("tap Scan", $"tap \"{sensor}\"");
+            Until("Device security");
             Do(security);
             Do("tap Submit");
             var screen = Until(shown);
