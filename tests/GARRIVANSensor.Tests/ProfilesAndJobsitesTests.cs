@@ -32,6 +32,7 @@ namespace GARRIVAN.Sensor.Tests
             Do("tap \"Device profiles\"");
             NewProfile("Office");
             Do("tap Type", "pick ProfileTypePicker FDP");
+            Shows(Do("tap New", "tap Cancel"), "FDP Profiles");
             var fdp = NewProfile("Hall");
             Shows(fdp, "FDP Profiles", "row: Hall");
             Assert.DoesNotContain("Office", fdp);
@@ -62,8 +63,10 @@ namespace GARRIVAN.Sensor.Tests
             LoggedIn();
             Do("tap \"Device profiles\"");
             NewProfile("Office");
-            // A property page left with Cancel keeps the profile being edited.
-            Do("tap Office", "tap Cut-off", "tap Cancel");
+            // A property page left with Cancel keeps the profile being edited; the low-mode page
+            // of a saved profile offers no Test level.
+            Assert.DoesNotContain("Test level", Do("tap Office", "tap \"Low mode\""));
+            Do("tap Cancel");
             Shows(Do("tap \"Time delay\"", "slide PropertySlider 20", "tap Save"), "Office", "20 min");
             Do("tap Save");
 

@@ -91,6 +91,7 @@ namespace GARRIVAN.Sensor.Tests
             Edit("Ramp up", "toggle RampUpEnabledSwitch", "slide PropertySlider 20");
             Edit("Fade down", "toggle FadeDownEnabledSwitch", "slide PropertySlider 15");
             Edit("Photocell", "toggle PhotoCellEnabledSwitch", "slide PropertySlider 100");
+            Do("toggle ContinuousDimmingEnabledSwitch");
             Edit("DayOccupiedTargetGARRIVANCell", "slide PropertySlider 60");
             Edit("DayOccupiedTimeDelayGARRIVANCell", "slide PropertySlider 12");
             Edit("DayUnoccupiedFixedLevelGARRIVANCell", "slide PropertySlider 3");
@@ -100,14 +101,14 @@ namespace GARRIVAN.Sensor.Tests
             Edit("NightUnoccupiedFixedLevelGARRIVANCell", "toggle IsFixedLevelSwitch", "slide PropertySlider 25");
             Edit("NightUnoccupiedCutOffGARRIVANCell", "toggle UnoccupiedCutOffEnableSwitch", "slide PropertySlider 25");
             Shows(Do("tap Upload"), "row: Configuration");
-            // Continuous dimming stays off on the sensor, so the app shows its defaults on the
-            // next connection: the sensor holds what was uploaded.
-            Assert.Equal(new byte[] { 0, 60, 12, 0xFF, 30, 20, 40, 8, 25, 0, 25 }, Bluetooth.Sensors[0].ContinuousDimming);
+            Assert.Equal(new byte[] { 1, 60, 12, 0xFF, 30, 20, 40, 8, 25, 0, 25 }, Bluetooth.Sensors[0].ContinuousDimming);
             Do("back");
             Connect("Office 1", "row: Configuration", "toggle SelectJobsiteSwitch");
             Shows(Do("tap Configuration"), Row("High mode", "7.0 V"), Row("Low mode", "2.0 V"), Row("Time delay", "10 min"),
                 Row("Cut-off", "0 h 30 min"), Row("Sensitivity", "Medium"), Row("Hold-off", "50 fc"), Row("Ramp up", "20 s"),
-                Row("Fade down", "15 s"), Row("Photocell", "100 fc"));
+                Row("Fade down", "15 s"), Row("Photocell", "100 fc"), "switch [ContinuousDimmingEnabledSwitch]: on",
+                Row("Occupied target", "60 fc"), Row("Occupied time delay", "12 min"), Row("Unoccupied target", "3.0 V"), Row("Unoccupied cut-off", "20 min"),
+                Row("Occupied target", "40 fc"), Row("Occupied time delay", "8 min"), Row("Unoccupied target", "25 fc"), Row("Unoccupied cut-off", "25 min"));
 
             Do("back", "back");
             Connect("Hallway 2", "does not support continuous dimming", "toggle SelectJobsiteSwitch");
@@ -152,10 +153,12 @@ namespace GARRIVAN.Sensor.Tests
             Connect("Office 1", "row: Configuration", "toggle SelectJobsiteSwitch");
             Do("tap Configuration", "tap \"High mode\"", "slide PropertySlider 7", "tap \"Test level\"");
             Assert.Equal(70, Bluetooth.Sensors[0].LoadLevel);
+            Assert.DoesNotContain("Test level", Do("tap Cancel", "tap \"Low mode\""));
             Do("tap Cancel", "back", "back");
             Connect("Hallway 2", "does not support continuous dimming", "toggle SelectJobsiteSwitch");
             Do("tap Done", "tap Configuration", "tap \"High mode\"", "slide PropertySlider 80", "tap \"Test level\"");
             Assert.Equal(80, Bluetooth.Sensors[1].LoadLevel);
+            Assert.DoesNotContain("Test level", Do("tap Cancel", "tap \"Low mode\""));
         }
 
         [Fact]
@@ -174,14 +177,15 @@ namespace GARRIVAN.Sensor.Tests
         public void ASavedProfileIsUploadedToTheSensor()
         {
             LoggedIn();
-            Connect("Office 1", "row: Configuration", "toggle SelectJobsiteSwitch");
-            Do("tap Configuration");
+            Do("tap \"Device profiles\"", "tap New", "type \"Profile name\" Offices", "tap Done", "tap Offices");
             Edit("High mode", "slide PropertySlider 6");
-            Do("tap Save", "tap \"Save as new\"", "type \"Profile name\" Offices", "tap Done", "tap Cancel", "back", "back");
+            Do("toggle ContinuousDimmingEnabledSwitch");
+            Edit("DayOccupiedTargetGARRIVANCell", "slide PropertySlider 60");
+            Do("tap Save", "back");
             Connect("Office 1", "row: Configuration", "toggle SelectJobsiteSwitch");
-            Assert.Equal(90, Bluetooth.Sensors[0].Configuration[0]);
             Shows(Do("tap \"Upload profile\"", "tap Offices", "tap Upload"), "row: Configuration");
             Assert.Equal(60, Bluetooth.Sensors[0].Configuration[0]);
+            Assert.Equal(new byte[] { 1, 60, 5, 0xFF, 10, 0, 30, 5, 0xFF, 10, 0 }, Bluetooth.Sensors[0].ContinuousDimming);
         }
 
         void LoggedIn()

@@ -63,6 +63,9 @@ namespace GARRIVAN.Sensor.Tests
             Assert.Equal(40, Office.LoadLevel);
             Assert.Equal(3, Office.FlashCount);
             Shows(Do("tap Done"), "Dimmer level | 40%");
+            Shows(Do("tap \"Dimmer level\""), "slider [PropertySlider]: 40\n");
+            Do("tap SliderMoreButton", "wait 1");
+            Assert.Equal(41, Office.LoadLevel);
         }
 
         [Fact]

@@ -29,6 +29,7 @@ namespace GARRIVAN.Sensor.ViewModels
         FDPProfile profile;
         int sliderValue;
         bool isSwitchToggled;
+        bool showTestLevel;
         string title;
 
         ISensorService sensorService;
@@ -55,6 +56,12 @@ namespace GARRIVAN.Sensor.ViewModels
         {
             get => title;
             set => SetProperty(ref title, value);
+        }
+
+        public bool ShowTestLevel
+        {
+            get => showTestLevel;
+            set => SetProperty(ref showTestLevel, value);
         }
 
         public ISensorService SensorService
@@ -175,6 +182,8 @@ namespace GARRIVAN.Sensor.ViewModels
                 // of the stored value.
                 SliderValue = Profile.LowModeEnabledFDP ? Profile.LowModeFDP : FDPProfile.DefaultProfile.LowModeFDP;
             }
+            if (parameters.ContainsKey("ShowTestLevel"))
+                ShowTestLevel = parameters.GetValue<bool>("ShowTestLevel");
             // A passed Title takes priority; otherwise the profile name is used, and it is null
             // when no profile was passed.
             Title = parameters.ContainsKey("Title") ? parameters.GetValue<string>("Title") : Profile?.Name;

@@ -28,6 +28,7 @@ namespace GARRIVAN.Sensor.ViewModels
         double sliderValue;
         bool isChanged;
         bool isSwitchToggled;
+        bool showTestLevel;
         string title;
 
         ISensorService sensorService;
@@ -60,6 +61,12 @@ namespace GARRIVAN.Sensor.ViewModels
         {
             get => title;
             set => SetProperty(ref title, value);
+        }
+
+        public bool ShowTestLevel
+        {
+            get => showTestLevel;
+            set => SetProperty(ref showTestLevel, value);
         }
 
         public ISensorService SensorService
@@ -179,6 +186,8 @@ namespace GARRIVAN.Sensor.ViewModels
                 // level.
                 SliderValue = Profile.LowModeEnabled ? Profile.LowMode : FSPProfile.DefaultProfile.LowMode;
             }
+            if (parameters.ContainsKey("ShowTestLevel"))
+                ShowTestLevel = parameters.GetValue<bool>("ShowTestLevel");
             // A passed Title takes priority; otherwise the profile name is used, and it is null
             // when no profile was passed.
             Title = parameters.ContainsKey("Title") ? parameters.GetValue<string>("Title") : Profile?.Name;

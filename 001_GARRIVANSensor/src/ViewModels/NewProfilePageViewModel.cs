@@ -39,7 +39,7 @@ namespace GARRIVAN.Sensor.ViewModels
             set => SetProperty(ref isNameTaken, value);
         }
 
-        public ICommand CancelCommand => new Command(async () => await NavigationService.GoBackAsync());
+        public ICommand CancelCommand => new Command(async () => await NavigationService.GoBackAsync(new NavigationParameters { { "ProfileType", SelectedProfileType } }));
         public ICommand CreateNewCommand => new Command(async () => await CreateNew());
 
         public NewProfilePageViewModel(INavigationService navigationService,
