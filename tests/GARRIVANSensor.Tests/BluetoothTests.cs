@@ -1,6 +1,4 @@
 using System;
-using System.Collections.Generic;
-using System.Linq;
 using System.Threading.Tasks;
 using GARRIVAN.Sensor.BLE;
 using GARRIVAN.Sensor.BLE.Enum;
@@ -13,77 +11,28 @@ using Xunit;
 namespace GARRIVAN.Sensor.Tests
 {
     /// <summary>
-    /// The Bluetooth layer as the app builds it (one BLEService shared by the sensor and boot-loader
-    /// services) against simulated sensors, a fresh adapter for each test.
+    /// The sensor service as the app builds it against simulated sensors, a fresh adapter for each
+    /// test: what no job test pins (the level rounding, continuous dimming read back, the 10 V delay
+    /// flag, the name decode that stops at the first zero).
     /// </summary>
     [Collection("Process")]
     public class BluetoothTests : IDisposable
     {
         private readonly SimulatedSensor office = new SimulatedSensor(DeviceType.FSP301, "Office 1", continuousDimming: true);
         private readonly SimulatedSensor hallway = new SimulatedSensor(DeviceType.FDP301, "Hallway 2");
-        private readonly SimulatedSensor stairs = new SimulatedSensor(DeviceType.FDP301SR, "Stairs", sensorMode: false);
-        private readonly byte[] image = Enumerable.Range(0, 300).Select(i => (byte)(i * 7)).ToArray();
         private readonly IBLEService ble;
         private readonly ISensorService sensor;
-        private readonly IBootLoaderService bootLoader;
 
         public BluetoothTests()
         {
-            CrossBluetoothLE.Current = new SimulatedBluetoothLE(new[] { office, hallway, stairs });
+            CrossBluetoothLE.Current = new SimulatedBluetoothLE(new[] { office, hallway });
             ble = BLEServiceBuilder.Create().Build();
             sensor = SensorServiceBuilder.Create().WithBLEService(ble).Build();
-            bootLoader = BootLoaderServiceBuilder.Create().WithBLEService(ble).Build();
         }
 
         public void Dispose()
         {
             CrossBluetoothLE.Current = null;
-        }
-
-        [Fact]
-        public async Task ScanListsTheSensorsAndLoginChecksThePassword()
-        {
-            var found = new List<DiscoveredDevice>();
-            ble.DeviceDiscoveredEvent += (s, e) => found.Add(e.Device);
-            await ble.StartScan();
-
-            var fsp = found.Single(x => x.Name == "Office 1");
-            Assert.True(fsp.IsSensorMode);
-            Assert.Equal(ProfileType.FSP, fsp.ProfileType);
-            Assert.Equal(ProfileType.FDP, found.Single(x => x.Name == "Hallway 2").ProfileType);
-            Assert.True(found.Single(x => x.Name == "Stairs").IsBootLoaderMode);
-
-            await ble.Connect(fsp.Id);
-            Assert.Same(fsp, sensor.Device);
-            var refused = Next<SensorDeviceEventArgs>(h => sensor.AuthenticationChangedEvent += h);
-            await sensor.Authenticate("FSP124");
-            Assert.False((await refused).Device.IsAuthenticated);
-            var granted = Next<SensorDeviceEventArgs>(h => sensor.AuthenticationChangedEvent += h);
-            await sensor.Authenticate("FSP123");
-            Assert.True((await granted).Device.IsAuthenticated);
-        }
-
-        [Fact]
-        public async Task ReadsFspAndFdpConfiguration()
-        {
-            var fsp = await ConnectAndLogIn(office);
-            var fspReply = Reply(SensorBLEMessageID.FSPSensorConfigurationInfo);
-            await sensor.GetProfile();
-            await fspReply;
-            Assert.Equal(9.0, fsp.Profile.HighMode);
-            Assert.Equal(1.0, fsp.Profile.LowMode);
-            Assert.Equal(1, fsp.Profile.CutOffHours);
-            Assert.Equal(Sensitivity.High, fsp.Profile.Sensitivity);
-
-            var fdp = await ConnectAndLogIn(hallway);
-            var fdpReply = Reply(SensorBLEMessageID.FDPSensorConfigurationInfo);
-            await sensor.GetProfile();
-            await fdpReply;
-            var profile = (FDPProfile)fdp.Profile;
-            Assert.Equal(100, profile.HighModeFDP);
-            Assert.Equal(40, profile.LowModeFDP);
-            Assert.Equal(15, profile.TimeDelayDALIMinutes);
-            Assert.True(profile.FadeTimeExtended);
         }
 
         [Fact]
@@ -150,37 +99,6 @@ namespace GARRIVAN.Sensor.Tests
             await reply;
 
             Assert.Equal("Lab 3", fsp.Name);
-        }
-
-        [Fact]
-        public async Task FirmwareUpdateGoesThroughTheBootLoaderAndBack()
-        {
-            await ConnectAndLogIn(office);
-            bootLoader.BootLoaderConnectedEvent += async (s, e) => await bootLoader.UpdateFirmware(image);
-            var complete = Next<SensorDeviceEventArgs>(h => bootLoader.FirmwareUpdateCompleteEvent += h);
-
-            await sensor.RebootToBootLoader();
-            await complete;
-
-            // 19 blocks of 16 bytes, the last one padded with zeros.
-            Assert.Equal(image.Concat(new byte[4]), office.Firmware);
-            Assert.True(office.IsSensorMode);
-        }
-
-        [Fact]
-        public async Task UpdateTheBootLoaderRefusesEndsWithTheErrorEvent()
-        {
-            stairs.RefuseUpdateWith = 0xC7;
-            await ble.StartScan();
-            await ble.StopScan();
-            bootLoader.BootLoaderConnectedEvent += async (s, e) => await bootLoader.UpdateFirmware(image);
-            var failed = Next<SensorDeviceEventArgs>(h => bootLoader.FirmwareUpdateErrorEvent += h);
-
-            await ble.Connect(stairs.Id);
-            await failed;
-
-            Assert.Null(stairs.Firmware);
-            Assert.False(stairs.IsSensorMode);
         }
 
         private async Task<DiscoveredDevice> ConnectAndLogIn(SimulatedSensor unit)

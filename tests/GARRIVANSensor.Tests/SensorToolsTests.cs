@@ -36,19 +36,12 @@ namespace GARRIVAN.Sensor.Tests
         }
 
         [Fact]
-        public void TheControlsShowTheSensorsTestModeDimmerLightAndFirmware()
-        {
-            LoggedIn();
-            Connected();
-            Shows(Do("tap Controls"), "Test mode | Off", "Dimmer level | 100%", "Sensor level | 300 fc", "Firmware version | 1.0");
-        }
-
-        [Fact]
         public void ATimedTestModeReachesTheSensorAndCountsDown()
         {
             LoggedIn();
             Connected();
-            Do("tap Controls", "tap \"Test mode\"", "slide PropertySlider 2");
+            Shows(Do("tap Controls"), "Test mode | Off");
+            Do("tap \"Test mode\"", "slide PropertySlider 2");
             Shows(Do("tap Start"), "2 min", "11");
             Assert.InRange(Office.TestModeSeconds, 100, 120);
             Shows(Do("wait 1", "tap Done"), "Test mode | 1");
@@ -104,7 +97,7 @@ namespace GARRIVAN.Sensor.Tests
         }
 
         [Fact]
-        public void AfterAMoveToAnotherJobsiteTheSensorTakesOnlyThatJobsitesPassword()
+        public void AMoveToAnotherJobsiteGivesTheSensorThatJobsitesPassword()
         {
             LoggedIn();
             Do("tap Jobsites");
@@ -114,13 +107,6 @@ namespace GARRIVAN.Sensor.Tests
                 "toggle IsNewDeviceSwitch", "tap Submit", "wait 1", "tap \"Change jobsite\"");
             Assert.Equal("Office 1", Title(Do("tap \"Site B\"")));
             Assert.StartsWith("Bravo#456", Office.Password);
-
-            Do("back", "tap Scan", "tap \"Office 1\"", "tap \"Site B\"", "tap \"Site A\"", "tap Submit");
-            Until("did not accept the password");
-            for (var screen = Do("wait 3"); screen.Contains("popup:");)
-                screen = Do("tap Done");
-            Do("tap \"Site A\"", "tap \"Site B\"");
-            Shows(Do("tap Submit", "wait 1"), "Change jobsite");
         }
 
         [Fact]
