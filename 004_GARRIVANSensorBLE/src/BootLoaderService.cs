@@ -101,8 +101,8 @@ namespace GARRIVAN.Sensor.BLE
             dataLen = (uint)(TotalSequences * 16);
 
             List<byte> val = new List<byte>();
-            // Message layout: op code, then announced length as 4 bytes, then for flow and
-            // pressure profiles a 4-byte address, all in the machine's byte order from
+            // Message layout: op code, then announced length as 4 bytes, then for FSP and
+            // FDP profiles a 4-byte address, all in the machine's byte order from
             // BitConverter.
             val.Add(3); // Op code
             val.AddRange(BitConverter.GetBytes(dataLen));

@@ -131,7 +131,7 @@ namespace GARRIVAN.Sensor.BLE
 
         public async Task GetProfile()
         {
-            // The request byte depends on profile type: 0x01 for Default, 0x16 otherwise.
+            // The request byte depends on profile type: 0x01 for FSP, 0x16 otherwise.
             var deviceTypeId = 0x16;
             if (Device.ProfileType == ProfileType.FSP)
                 deviceTypeId = 0x01;

@@ -18,9 +18,9 @@ namespace GARRIVAN.Sensor.Extensions
         const string _resManager = "MultiLanguageResource.AppResources";
 
         /// <summary>
-        /// Culture and resource base name are fixed here, so a later culture change does not reach
-        /// an existing instance. For example, language "fr" gives
-        /// "MultiLanguageResource.AppResources.fr".
+        /// The culture is fixed here, so a later culture change does not reach an existing
+        /// instance; the text comes from AppResources in that culture. The resource name built here
+        /// (for "fr", "MultiLanguageResource.AppResources.fr") is not read.
         /// </summary>
         public TranslateExtension()
         {

@@ -17,7 +17,7 @@ using GARRIVAN.Sensor.BLE.Enum;
 namespace GARRIVAN.Sensor.ViewModels
 {
     /// <summary>
-    /// Shows the calibration links that apply to the connected device's type and passes navigation
+    /// Shows the UPC and calibration links, for every device type, and passes navigation
     /// parameters on to the next pages.
     /// </summary>
     public class AdvancedSettingsPageViewModel : BaseViewModel, INavigationAware
@@ -70,8 +70,7 @@ namespace GARRIVAN.Sensor.ViewModels
         public AdvancedSettingsPageViewModel(ISensorService sensor, INavigationService navigationService, IPopupService popupService, ITranslateManager translateManager) : base(navigationService, popupService, translateManager)
         {
             SensorService = sensor;
-            // The constructor reads SensorService.Device, so a device must be selected before this
-            // page is built. A null Device throws on the DeviceType checks.
+            // The constructor reads SensorService.Device, whose name the page shows as its title.
             Device = SensorService.Device;
             // The UPC settings link is shown for every device.
             IsUPCShown = true;
@@ -111,7 +110,7 @@ namespace GARRIVAN.Sensor.ViewModels
             NavigationParameters = parameters;
             if (IsUPCShown)
             {
-                // UPC gain is requested only for device types that show the UPC link.
+                // The device's UPC code is requested while the UPC link shows.
                 await SensorService.RequestData(SensorBLEMessageID.DeviceUPCCode);
             }
          }

@@ -73,7 +73,7 @@ namespace GARRIVAN.Sensor.ViewModels
         async System.Threading.Tasks.Task Navigate(string path)
         {
             var navParams = new NavigationParameters();
-            // TOF devices use a different page for the general configuration section.
+            // FDP devices use a different page for the general configuration section.
             if (Device.ProfileType == ProfileType.FDP && path.Equals(nameof(DeviceConfigurationPage)))
             {
                 path = nameof(DeviceConfigurationFDPPage);
@@ -100,8 +100,8 @@ namespace GARRIVAN.Sensor.ViewModels
                     Device.Profile.Name = Device.Name;
                     Device.Profile.ChangedProperties.Clear();
                     profileReceived = true;
-                    // After a profile switch a ChangeParam with 0x0003 follows, and the chain
-                    // continues below.
+                    // After the FDP configuration an EnableAutoNotification with 0x0003 follows,
+                    // and the chain continues below.
                     await SensorService.SendMessage(SensorBLEMessageID.EnableAutoNotification, 0x0003);
                     break;
                 case SensorBLEMessageID.FSPDeviceParameters:
@@ -184,8 +184,8 @@ namespace GARRIVAN.Sensor.ViewModels
                 {
                     await SensorService.RequestData(SensorBLEMessageID.CDConfigurationInfo);
                     // If no CD params reply arrives within 5 seconds the device is treated as
-                    // lacking continuous dimming, and the chain is resumed with an Unknown message
-                    // so it moves on to the load level.
+                    // lacking continuous dimming, and the chain is resumed with a RequestMessage so
+                    // it moves on to the load level.
                     await System.Threading.Tasks.Task.Run(async () =>
                     {
                         await System.Threading.Tasks.Task.Delay(5 * 1000);

@@ -249,8 +249,8 @@ namespace GARRIVAN.Sensor.ViewModels
                     await SensorService.ChangeName(ConnectedDevice.Name);
                 }
                 await SensorService.UploadProfile(ConnectedDevice.Profile, ConnectedDevice.CDSupport);
-                // Levels and faults are requested after the upload so the device state reflects
-                // the new profile.
+                // Load and light sensor levels are requested after the upload so the device state
+                // reflects the new profile.
                 await SensorService.RequestData(SensorBLEMessageID.LoadLevel);
                 await SensorService.RequestData(SensorBLEMessageID.LightSensorLevel);
             }

@@ -14,8 +14,8 @@ using Xamarin.Forms;
 namespace GARRIVAN.Sensor.ViewModels
 {
     /// <summary>
-    /// View model for the dimmer page: the level slider sends a Dimmer message after a short pause,
-    /// while the flash slider only stores a count that the flash button sends.
+    /// View model for the dimmer page: the level slider sends a LoadLevel message after a short
+    /// pause, while the flash slider only stores a count that the flash button sends.
     /// </summary>
     public class DeviceDimmerLevelPageViewModel : BaseViewModel, INavigationAware
     {
@@ -89,7 +89,7 @@ namespace GARRIVAN.Sensor.ViewModels
 
             try
             {
-                // Sends the chosen flash count as an Identify message to the connected unit.
+                // Sends the chosen flash count as a LoadFlash message to the connected unit.
                 await SensorService.SendMessage(SensorBLEMessageID.LoadFlash, _flashSliderValue);
             }
             catch (Exception)

@@ -13,7 +13,7 @@ using Xamarin.Forms;
 namespace GARRIVAN.Sensor.ViewModels
 {
     /// <summary>
-    /// Sends a timed test mode (snooze) command. The slider holds minutes, from 0.5 and then whole
+    /// Sends a timed TestMode command. The slider holds minutes, from 0.5 and then whole
     /// numbers from 1.
     /// </summary>
     public class DeviceTestModePageViewModel : BaseViewModel, INavigationAware

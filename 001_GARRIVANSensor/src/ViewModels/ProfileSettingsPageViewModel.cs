@@ -372,8 +372,8 @@ namespace GARRIVAN.Sensor.ViewModels
         public void OnNavigatedTo(INavigationParameters parameters)
         {
             Console.WriteLine("yo");
-            // A key that is present but holds null is treated like a missing key and falls through
-            // to building a new profile.
+            // A key that is present but holds null is treated like a missing key: the profile being
+            // edited stays, and a new one is built only when there is none.
             if (parameters.ContainsKey("Profile") && parameters["Profile"] != null)
             { 
                 Profile = parameters.GetValue<Profile>("Profile");

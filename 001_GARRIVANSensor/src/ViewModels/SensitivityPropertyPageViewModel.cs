@@ -34,7 +34,7 @@ namespace GARRIVAN.Sensor.ViewModels
             set => SetProperty(ref profile, value);
         }
         /// <summary>
-        /// The order here is the order shown to the user, from Ultra down to None.
+        /// The order here is the order shown to the user, from OnFix down to OffFix.
         /// </summary>
         List<Sensitivity> sensitivityOptions;
         public List<Sensitivity> SensitivityOptions

@@ -114,7 +114,7 @@ namespace GARRIVAN.Sensor.Views.Controls
             var view = bindable as SortLabel;
             if (view != null)
             {
-                // Ascending turns the Down glyph half a turn; descending shows it unrotated.
+                // Ascending turns the DownArrow glyph half a turn; descending shows it unrotated.
                 if((Boolean)newValue == true)
                     view.ArrowIcon.Rotation = 180;
                 else
