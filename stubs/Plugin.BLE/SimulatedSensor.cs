@@ -81,8 +81,6 @@ namespace Plugin.BLE
 
         public bool IsFDP => DeviceType.ToString().StartsWith("FDP");
 
-        public bool ContinuousDimmingSupported => continuousDimming != null;
-
         public string Name { get; private set; }
 
         public string Password
@@ -127,7 +125,7 @@ namespace Plugin.BLE
 
         public bool ZeroCrossCalibrated { get; private set; }
 
-        public Version FirmwareVersion { get; set; } = new Version(1, 0);
+        public Version FirmwareVersion { get; } = new Version(1, 0);
 
         /// <summary>
         /// The image the boot loader last wrote to flash, as long as announced; null before.
@@ -137,7 +135,7 @@ namespace Plugin.BLE
         /// <summary>
         /// What the light sensor reads.
         /// </summary>
-        public int LightLevel { get; set; } = 300;
+        public int LightLevel { get; } = 300;
 
         /// <summary>
         /// Non-zero: the boot loader answers an image announcement with this error code.

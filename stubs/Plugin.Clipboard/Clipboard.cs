@@ -1,12 +1,10 @@
 // Stand-in for Plugin.Clipboard: the phone's clipboard, kept in memory.
-using System.Threading.Tasks;
 
 namespace Plugin.Clipboard
 {
     public interface IClipboard
     {
         void SetText(string text);
-        Task<string> GetTextAsync();
     }
 
     public static class CrossClipboard
@@ -18,8 +16,6 @@ namespace Plugin.Clipboard
             string _text;
 
             public void SetText(string text) => _text = text;
-
-            public Task<string> GetTextAsync() => Task.FromResult(_text);
         }
     }
 }

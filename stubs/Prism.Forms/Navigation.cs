@@ -58,13 +58,11 @@ namespace Prism.Navigation
 
     public interface INavigationResult
     {
-        bool Success { get; }
         Exception Exception { get; }
     }
 
     public class NavigationResult : INavigationResult
     {
-        public bool Success { get; set; }
         public Exception Exception { get; set; }
     }
 
@@ -135,7 +133,7 @@ namespace Prism.Navigation
                     foreach (var page in pages)
                         Call(page, x => x.OnNavigatedTo(shared));
                 }
-                return new NavigationResult { Success = true };
+                return new NavigationResult();
             }
             catch (Exception ex)
             {
@@ -152,7 +150,7 @@ namespace Prism.Navigation
             await Pop(navigationPage.PopAsync);
             Call(current, x => x.OnNavigatedFrom(shared));
             Call(navigationPage.CurrentPage, x => x.OnNavigatedTo(shared));
-            return new NavigationResult { Success = true };
+            return new NavigationResult();
         }
 
         internal async Task<INavigationResult> GoBackToRootAsync(INavigationParameters parameters)
@@ -165,7 +163,7 @@ namespace Prism.Navigation
             foreach (var page in popped)
                 Call(page, x => x.OnNavigatedFrom(shared));
             Call(navigationPage.RootPage, x => x.OnNavigatedTo(shared));
-            return new NavigationResult { Success = true };
+            return new NavigationResult();
         }
 
         /// <summary>The page of this service; for the application's service, the page on screen.</summary>
