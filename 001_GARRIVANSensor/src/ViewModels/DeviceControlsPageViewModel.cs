@@ -157,8 +157,8 @@ namespace GARRIVAN.Sensor.ViewModels
             IsTimerWorking = true;
             while (device.TestModeTime > 0)
             {
-                device.TestModeTime--;
                 await Task.Delay(1000);
+                device.TestModeTime--;
             }
             IsTimerWorking = false;
         }

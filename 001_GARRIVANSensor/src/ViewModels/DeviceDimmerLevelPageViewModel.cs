@@ -142,9 +142,9 @@ namespace GARRIVAN.Sensor.ViewModels
 
                     sliderCancellationTokenSource = new CancellationTokenSource();
                     // With a 50 ms delay, three changes 20 ms apart give a single send, for the
-                    // last value; a cancelled delay ends this await with a cancellation exception.
+                    // last value; the send runs on this (the main) thread.
                     await Task.Delay(50, sliderCancellationTokenSource.Token).
-                                ContinueWith(SendMessage, sliderCancellationTokenSource.Token);
+                                ContinueWith(SendMessage, sliderCancellationTokenSource.Token, TaskScheduler.FromCurrentSynchronizationContext());
                 }
 
                 /// <summary>
@@ -163,6 +163,7 @@ namespace GARRIVAN.Sensor.ViewModels
                         // Send the command to the Bluetooth device
                         IsActivity = true;
                         await SensorService.SendMessage(SensorBLEMessageID.LoadLevel, LevelSliderValue);
+                        Device.DimmerLevel = LevelSliderValue;
                     }
                     catch (Exception)
                     {
@@ -175,9 +176,6 @@ namespace GARRIVAN.Sensor.ViewModels
                     }
                     finally
                     {
-                        // Runs on failure as well, so the stored level follows the slider even
-                        // when the send did not reach the unit.
-                        Device.DimmerLevel = LevelSliderValue;
                         IsActivity = false;
                     }
                 }

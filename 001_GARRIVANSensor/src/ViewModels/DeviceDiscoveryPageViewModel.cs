@@ -24,6 +24,7 @@ namespace GARRIVAN.Sensor.ViewModels
         private IBLEService _bleService;
         private DiscoveredDevice _selectedDevice;
         private bool _isScanning;
+        private int _scans;
         /// <summary>
         /// Navigation parameters kept from arrival so they can be passed on when the page is left.
         /// </summary>
@@ -100,9 +101,11 @@ namespace GARRIVAN.Sensor.ViewModels
 
         async Task StopScanAfterDelay()
         {
-            // The scan runs for at most 60 seconds unless the page is left before then.
+            // The scan runs for at most 60 seconds unless the page is left before then; a later
+            // scan's own wait ends that one.
+            var scan = ++_scans;
             await Task.Delay(60000);
-            if (IsScanning)
+            if (IsScanning && scan == _scans)
             {
                 // Stopping is posted to the main thread because IsScanning is a bound property.
                 Device.BeginInvokeOnMainThread(async () =>

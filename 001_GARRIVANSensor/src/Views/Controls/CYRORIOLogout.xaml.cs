@@ -61,7 +61,10 @@ namespace GARRIVAN.Sensor.Views.Controls
 
         async void StartAnimation()
         {
-            // Keep the current color so the label returns to it after the 120 ms blink.
+            // Keep the current color so the label returns to it after the 120 ms blink; a tap
+            // during a blink starts none.
+            if (LogoutButton.TextColor == Color.Transparent)
+                return;
             Color previousLogoutButtonColor = LogoutButton.TextColor;
             LogoutButton.TextColor = Color.Transparent;
             await System.Threading.Tasks.Task.Delay(120);

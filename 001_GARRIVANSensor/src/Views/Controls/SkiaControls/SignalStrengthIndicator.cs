@@ -135,7 +135,7 @@ namespace GARRIVAN.Sensor.Views.Controls.SkiaControls
 
         private void DrawBar(SKCanvas canvas, SKRect barRect, SKColor barColor)
         {
-            SKPaint barPaint = new SKPaint
+            using SKPaint barPaint = new SKPaint
             {
                 Style = SKPaintStyle.Fill,
                 Color = barColor,

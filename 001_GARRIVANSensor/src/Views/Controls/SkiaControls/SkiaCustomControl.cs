@@ -122,8 +122,7 @@ namespace GARRIVAN.Sensor.Views.Controls.SkiaControls
             SKCanvas canvas = surface.Canvas;
             PrepCanvas(info, canvas);
 
-            // This paint is created on each paint call and is not disposed.
-            var _bkgrndPaint = new SKPaint()
+            using var _bkgrndPaint = new SKPaint()
             {
                 Style = SKPaintStyle.Stroke,
                 Color = SKColors.LightGray,
