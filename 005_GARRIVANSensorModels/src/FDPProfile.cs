@@ -16,11 +16,11 @@ namespace GARRIVAN.Sensor.Models
         private int timeDelayDALIMinutes;
         private int timeDelayDALISeconds;
         private bool timeDelay10VEnabled;
-        private int timeDelay10VMinutes;
+        private double timeDelay10VMinutes;
 
         /// <summary>
-        /// Fade time and fade rate are doubles, unlike the integer settings above; the default fade
-        /// time is 0.7.
+        /// Fade time and fade rate are doubles, as is the 0-10V delay (it can be half a minute); the
+        /// default fade time is 0.7.
         /// </summary>
         private double fadeTime;
         private bool fadeTimeExtended;
@@ -70,7 +70,7 @@ namespace GARRIVAN.Sensor.Models
             set => SetProperty(ref timeDelay10VEnabled, value);
         }
 
-        public int TimeDelay10VMinutes
+        public double TimeDelay10VMinutes
         {
             get => timeDelay10VMinutes;
             set => SetProperty(ref timeDelay10VMinutes, value);

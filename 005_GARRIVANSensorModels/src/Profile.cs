@@ -143,8 +143,8 @@ namespace GARRIVAN.Sensor.Models
             set => SetProperty(ref sensitivity, value);
         }
 
-        private int timeDelay;
-        public int TimeDelay
+        private double timeDelay;
+        public double TimeDelay
         {
             get => timeDelay;
             set => SetProperty(ref timeDelay, value);

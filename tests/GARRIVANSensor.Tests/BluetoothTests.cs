@@ -59,7 +59,7 @@ namespace GARRIVAN.Sensor.Tests
             var read = fsp.Profile;
             Assert.Equal(1.6, read.HighMode);
             Assert.False(read.LowModeEnabled);
-            Assert.Equal(new[] { 15, 0, 30, 12 }, new[] { read.TimeDelay, read.CutOffHours, read.CutOffMinutes, read.RampUp });
+            Assert.Equal(new[] { 15, 0, 30, 12 }, new[] { (int)read.TimeDelay, read.CutOffHours, read.CutOffMinutes, read.RampUp });
             Assert.Equal(Sensitivity.Medium, read.Sensitivity);
             Assert.True(read.ContinuousDimmingEnabled);
             Assert.Equal(new[] { 40, 10, 50 }, new[] { read.DayOccupiedTarget, read.DayOccupiedTimeDelay, read.NightUnoccupiedTargetLightLevel });
@@ -86,7 +86,7 @@ namespace GARRIVAN.Sensor.Tests
             Assert.Equal(80, read.HighModeFDP);
             Assert.False(read.LowModeEnabledFDP);
             Assert.True(read.TimeDelay10VEnabled);
-            Assert.Equal(new[] { 5, 35, 20, 2 }, new[] { read.TimeDelay10VMinutes, read.TimeDelayDALIMinutes, read.TimeDelayDALISeconds, read.CutOffHours });
+            Assert.Equal(new[] { 5, 35, 20, 2 }, new[] { (int)read.TimeDelay10VMinutes, read.TimeDelayDALIMinutes, read.TimeDelayDALISeconds, read.CutOffHours });
         }
 
         [Fact]

@@ -67,13 +67,19 @@ namespace GARRIVAN.Sensor.Tests
             // of a saved profile offers no Test level.
             Assert.DoesNotContain("Test level", Do("tap Office", "tap \"Low mode\""));
             Do("tap Cancel");
-            Shows(Do("tap \"Time delay\"", "slide PropertySlider 20", "tap Save"), "Office", "20 min");
-            Do("tap Save");
+            Shows(Do("tap \"Time delay\"", "slide PropertySlider 0.5", "tap Save"), "Office", "0.5 min");
+            // The hold-off level stays while hold-off is on, also with automatic switched off.
+            Do("tap Hold-off", "toggle HoldOffEnabledSwitch", "toggle HoldOffAutoManualSwitch", "slide PropertySlider 40", "tap Save");
+            Do("tap Hold-off", "toggle HoldOffAutoManualSwitch", "tap Save", "tap Hold-off", "tap Save");
+            Do("tap Save", "tap Type", "pick ProfileTypePicker FDP");
+            NewProfile("Hall");
+            Do("tap Hall", "tap \"Time delay (0-10 V)\"", "slide PropertySlider 0.5", "tap Save", "tap Save");
 
             Start();
             var profiles = Do("tap \"Device profiles\"");
             Assert.Single(Regex.Matches(profiles, "row: "));
-            Shows(Do("tap Office"), "20 min");
+            Shows(Do("tap Office"), "Time delay\n  label: 0.5 min", "Hold-off\n  label: 40 fc");
+            Shows(Do("back", "tap Type", "pick ProfileTypePicker FDP", "tap Hall"), "Time delay (0-10 V)\n  label: 0.5 min");
         }
 
         [Fact]

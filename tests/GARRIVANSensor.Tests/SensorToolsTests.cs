@@ -1,6 +1,8 @@
 using System.Diagnostics;
 using GARRIVAN.Sensor.Models;
+using GARRIVAN.Sensor.ViewModels;
 using Plugin.BLE;
+using Xamarin.Forms;
 using Xunit;
 
 namespace GARRIVAN.Sensor.Tests
@@ -76,7 +78,8 @@ namespace GARRIVAN.Sensor.Tests
             Connected();
             Shows(Do("tap \"Update firmware\""), "Current firmware\n  label: 1.0", "v1.0", "FSP_v1.0.bin");
             Do("tap \"Start update\"");
-            Shows(Until("updated successfully"), "100%");
+            Until("updated successfully");
+            Assert.Equal(100, ((DeviceUpdateFirmwarePageViewModel)((NavigationPage)Application.Current.MainPage).CurrentPage.BindingContext).Percent);
             Assert.Equal(512, Office.Firmware.Length);
             Assert.Equal("Devices", Title(Do("tap Done")));
             Assert.True(Office.IsSensorMode);

@@ -99,7 +99,7 @@ namespace GARRIVAN.Sensor.ViewModels
                 Device.BeginInvokeOnMainThread(() =>
                         PopupService.ShowAlertAsync(new Alert()
                         {
-                            Title = this.ConnectDevice.Name,
+                            Title = this.ConnectDevice?.Name,
                             Message = TranslateManager.Translate("DeviceConnectionFailed"),
                             CancelText = TranslateManager.Translate("Confirm"),
                             CancelCallback = async () => await NavigationService.GoBackAsync()

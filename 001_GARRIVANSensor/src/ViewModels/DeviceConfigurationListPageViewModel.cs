@@ -22,6 +22,7 @@ namespace GARRIVAN.Sensor.ViewModels
         bool profileReceived;
         bool cdParamsReceived;
         bool cdWarningShown;
+        bool subscribed;
 
         DiscoveredDevice device;
         INavigationParameters navParameters;
@@ -89,6 +90,10 @@ namespace GARRIVAN.Sensor.ViewModels
         /// </summary>
         async void Bluetooth_MessageReceivedEvent(object sender, SensorMessageEventArgs e)
         {
+            // Retries and the CD wait call here directly, so they end here once the page has
+            // unsubscribed.
+            if (!subscribed)
+                return;
             switch (e.Type)
             {
                 case SensorBLEMessageID.FSPSensorConfigurationInfo:
@@ -126,6 +131,8 @@ namespace GARRIVAN.Sensor.ViewModels
                     UpdateActivity();
                     return;
             }
+            // A retry below replays a plain request, not the reply handled above.
+            e = new SensorMessageEventArgs(SensorBLEMessageID.RequestMessage);
 
             if (!profileReceived)
             {
@@ -135,9 +142,9 @@ namespace GARRIVAN.Sensor.ViewModels
                 }
                 catch (System.Exception ex)
                 {
-                    // On failure the same message is replayed after 100 ms; there is no retry
-                    // limit, so a request that keeps failing is retried for as long as the handler
-                    // stays subscribed.
+                    // On failure the request is retried after 100 ms; there is no retry limit, so
+                    // a request that keeps failing is retried for as long as the handler stays
+                    // subscribed.
                     await System.Threading.Tasks.Task.Run(async () =>
                     {
                         await System.Threading.Tasks.Task.Delay(100);
@@ -266,6 +273,7 @@ namespace GARRIVAN.Sensor.ViewModels
             // Unsubscribing stops the request chain from running while another page is shown;
             // flags already set persist, so on return only the missing data is requested.
             SensorService.MessageReceivedEvent -= Bluetooth_MessageReceivedEvent;
+            subscribed = false;
             // Copies this page's incoming parameters into the outgoing set without overwriting
             // keys the caller already set.
             foreach (var p in NavigationParameters)
@@ -281,6 +289,7 @@ namespace GARRIVAN.Sensor.ViewModels
         {
             NavigationParameters = parameters;
             SensorService.MessageReceivedEvent += Bluetooth_MessageReceivedEvent;
+            subscribed = true;
             UpdateActivity();
             // The chain starts only while something is still missing; coming back after everything
             // has loaded sends no requests.

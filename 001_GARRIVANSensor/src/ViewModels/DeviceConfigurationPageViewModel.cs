@@ -210,8 +210,19 @@ namespace GARRIVAN.Sensor.ViewModels
                 if (ConnectedDevice.Profile.Name.Length > 11)
                     ConnectedDevice.Profile.Name = ConnectedDevice.Profile.Name.Substring(0, 11);
                 // The device name is updated before the call so the call sends the trimmed value.
+                var name = ConnectedDevice.Name;
                 ConnectedDevice.Name = ConnectedDevice.Profile.Name;
-                await SensorService.ChangeName(ConnectedDevice.Name);
+                try
+                {
+                    await SensorService.ChangeName(ConnectedDevice.Name);
+                }
+                catch (Exception)
+                {
+                    // The sensor keeps its name, and the field stays open to try again.
+                    ConnectedDevice.Name = name;
+                    await PopupService.ShowErrorAsync(new Error() { Message = TranslateManager.Translate("ChangeNameFail") });
+                    return;
+                }
                 // ConnectedDevice is the same object, so a change notification is raised by hand
                 // to refresh bindings that show its name.
                 RaisePropertyChanged("ConnectedDevice");
@@ -246,7 +257,8 @@ namespace GARRIVAN.Sensor.ViewModels
                 // name, and it is sent before the profile.
                 if (ConnectedDevice.Profile.ChangedProperties.Contains("Name") || !ConnectedDevice.Name.Equals(ConnectedDevice.Profile.Name))
                 {
-                    await SensorService.ChangeName(ConnectedDevice.Name);
+                    await SensorService.ChangeName(ConnectedDevice.Profile.Name);
+                    ConnectedDevice.Name = ConnectedDevice.Profile.Name;
                 }
                 await SensorService.UploadProfile(ConnectedDevice.Profile, ConnectedDevice.CDSupport);
                 // Load and light sensor levels are requested after the upload so the device state
@@ -462,21 +474,20 @@ namespace GARRIVAN.Sensor.ViewModels
             ConnectedDevice.Profile.PropertyChanged -= Profile_PropertyChanged;
         }
         /// <summary>
-        /// The handler is attached to the profile held at this moment.
+        /// The handler is attached to the profile held once a returned profile has replaced it.
         /// </summary>
         public void OnNavigatedTo(INavigationParameters parameters)
         {
-            ConnectedDevice.Profile.PropertyChanged += Profile_PropertyChanged;
             IsActivity = true;
             if (parameters.ContainsKey("Jobsite"))
                 Jobsite = parameters.GetValue<Jobsite>("Jobsite");
             if (parameters.ContainsKey("Profile"))
             {
-                // A returned profile replaces the device's profile. The handler attached above
-                // stays on the old profile, and this new one is not subscribed.
+                // A returned profile replaces the device's profile.
                 ConnectedDevice.Profile = parameters.GetValue<Profile>("Profile");
                 RaisePropertyChanged("ConnectedDevice");
             }
+            ConnectedDevice.Profile.PropertyChanged += Profile_PropertyChanged;
             IsActivity = false;
         }
     }

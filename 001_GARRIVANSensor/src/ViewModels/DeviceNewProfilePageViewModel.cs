@@ -140,8 +140,9 @@ namespace GARRIVAN.Sensor.ViewModels
 
             }
 
-            // Copy the current device profile settings
-            if (ProfileType == ProfileType.FDP)
+            // Copy the current device profile settings; FDP settings only go from an FDP device
+            // into an FDP profile.
+            if (newProfile is FDPProfile && Device.Profile is FDPProfile)
             {
                 var FDPProfile = Device.Profile as FDPProfile;
 

@@ -168,7 +168,7 @@ namespace GARRIVAN.Sensor.ViewModels
         async void Bluetooth_AuthenticationChangedEvent(object sender, SensorDeviceEventArgs e)
         {
             // For a new device paired to a jobsite, the password is changed to the jobsite
-            // password. If that change fails, the handler returns silently without navigating.
+            // password. If that change fails, the error is shown and the page stays.
             if (SelectJobsite && NewDevice)
             {
                 try
@@ -177,6 +177,11 @@ namespace GARRIVAN.Sensor.ViewModels
                 }
                 catch (Exception)
                 {
+                    Device.BeginInvokeOnMainThread(async () =>
+                    {
+                        IsActivity = false;
+                        await PopupService.ShowErrorAsync(new Error { Message = TranslateManager.Translate("ChangePasswordFail") });
+                    });
                     return;
                 }
             }

@@ -113,6 +113,9 @@ namespace GARRIVAN.Sensor.ViewModels
         /// </summary>
         private async Task UpdateFirmware()
         {
+            // Nothing starts while no image is loaded (still loading, or none for this device).
+            if (Firmware == null)
+                return;
             IsActivity = true;
 
             if (Device.IsSensorMode)
@@ -203,9 +206,7 @@ namespace GARRIVAN.Sensor.ViewModels
                     using (var memStream = new MemoryStream())
                     {
                         str.CopyTo(memStream);
-                        // GetBuffer returns the stream's internal array, which can be longer than
-                        // the bytes copied.
-                        Firmware.Image = memStream.GetBuffer();
+                        Firmware.Image = memStream.ToArray();
                     }
                 }
             }
@@ -246,9 +247,7 @@ namespace GARRIVAN.Sensor.ViewModels
             Xamarin.Forms.Device.BeginInvokeOnMainThread(async () =>
             {
                 IsActivity = false;
-                // These handlers set the field, not the property, so no change notification is
-                // raised for IsUpdating.
-                isUpdating = false;
+                IsUpdating = false;
                 await PopupService.ShowErrorAsync(new Services.Error
                 {
                     Message = TranslateManager.Translate("FirmwareUpdateError"),
@@ -262,7 +261,7 @@ namespace GARRIVAN.Sensor.ViewModels
             Xamarin.Forms.Device.BeginInvokeOnMainThread(async () =>
             {
                 IsActivity = false;
-                isUpdating = false;
+                IsUpdating = false;
                 await PopupService.ShowAlertAsync(new Alert
                 {
                     Title = TranslateManager.Translate("UpdateFirmware"),

@@ -138,9 +138,8 @@ namespace GARRIVAN.Sensor.ViewModels
                 // When hold-off is disabled, the automatic flag starts from the FSP default
                 // profile instead of the stored value.
                 IsAutomatic = Profile.HoldOffEnabled ? Profile.HoldOffAutoDisabled : Models.FSPProfile.DefaultProfile.HoldOffAutoDisabled;
-                // The stored delay is used only when the profile's own HoldOffAutoDisabled is set,
-                // independent of the enable switch; otherwise the FSP default delay is shown.
-                SliderValue = Profile.HoldOffAutoDisabled ? Profile.HoldOff : Models.FSPProfile.DefaultProfile.HoldOff;
+                // Likewise the level: the stored one while hold-off is enabled, else the default.
+                SliderValue = Profile.HoldOffEnabled ? Profile.HoldOff : Models.FSPProfile.DefaultProfile.HoldOff;
             }
 
             // An explicit "Title" wins; otherwise the profile name, or null when no profile

@@ -385,7 +385,7 @@ namespace GARRIVAN.Sensor.ViewModels
             else if (Profile == null)
             {
                 //create a new profile setting if none is present
-                Profile = CreateNewProfile();
+                Profile = new FSPProfile();
             }
         }
         #endregion

@@ -161,8 +161,7 @@ namespace GARRIVAN.Sensor.ViewModels
             {
                 Profile.TimeDelay10VEnabled = IsSwitchToggled;
             }
-            // The cast drops the fraction, so a shown 0.5 minute is stored as 0.
-            Profile.TimeDelay10VMinutes = (int)SliderMinutesValue;
+            Profile.TimeDelay10VMinutes = SliderMinutesValue;
 
             var navParams = new NavigationParameters();
             navParams.Add("Profile", Profile);

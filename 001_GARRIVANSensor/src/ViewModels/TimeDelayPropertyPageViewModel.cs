@@ -119,8 +119,7 @@ namespace GARRIVAN.Sensor.ViewModels
 
         private async Task SaveTapped()
         {
-            // Truncates, so a shown 0.5 is stored as 0.
-            Profile.TimeDelay = (int)SliderValue;
+            Profile.TimeDelay = SliderValue;
             var navParams = new NavigationParameters();
             navParams.Add("Profile", Profile);
             await navigationService.GoBackAsync(navParams);

@@ -43,7 +43,7 @@ namespace GARRIVAN.Sensor.Views.Controls
             if (cyrorioPicker != null)
             {
                 var iconLabel = (cyrorioPicker as CYRORIOPicker).PickerIconLabel;
-                iconLabel.Text = newValue.ToString();
+                iconLabel.Text = newValue?.ToString();
             }
         }
 
