@@ -28,6 +28,10 @@ namespace GARRIVAN.Sensor.BLE
         private BLEDevice ConnectedDevice { get; set; }
         public DiscoveredDevice Device => ConnectedDevice?.Device;
         private ObservableCollection<ICharacteristic> Characteristics { get; set; } = new ObservableCollection<ICharacteristic>();
+        /// <summary>
+        /// Retries made so far for the connection attempt in progress.
+        /// </summary>
+        private int reconnectAttempts;
         #region IBLEService Implementation
 
         public bool IsBluetoothEnabled => CrossBluetoothLE.Current.IsOn;
@@ -122,6 +126,7 @@ namespace GARRIVAN.Sensor.BLE
                 // ConnectedDevice is not set here. It is set by Adapter_DeviceConnected when the
                 // adapter raises its event.
                 await Adapter.ConnectToDeviceAsync(device.ScanDevice);
+                reconnectAttempts = 0;
             }
             catch (Exception.DeviceNotFoundException ex)
             {
@@ -131,15 +136,16 @@ namespace GARRIVAN.Sensor.BLE
             catch (System.Exception ex)
             {
                 Logger?.LogError(ex, "BLE: Failed to connect to device with ID = {0}", deviceId);
-                // Only this exact message triggers a retry. The retry is recursive with no limit
-                // or delay, so repeated failures keep retrying.
-                if (ex.Message.Equals("GattCallback error: 133"))
+                // Only this exact message triggers a retry. The retry is recursive with no delay,
+                // at most three times in a row; the failure after that is thrown.
+                if (ex.Message.Equals("GattCallback error: 133") && reconnectAttempts++ < 3)
                 {
                     Logger?.LogInformation("BLE: Attempt to reconnect...");
                     await Connect(deviceId);
                 }
                 else
                 {
+                    reconnectAttempts = 0;
                     throw new Exception.DeviceConnectionException(deviceId, ex);
                 }
             }
@@ -320,8 +326,8 @@ namespace GARRIVAN.Sensor.BLE
         }
 
         /// <summary>
-        /// Async void: an exception thrown here, including one raised by service discovery, cannot
-        /// be awaited by the caller.
+        /// Async void, so the caller cannot await it: a failed service discovery is caught and
+        /// logged here, and the link keeps what was found before the failure.
         /// </summary>
         private async void Adapter_DeviceConnected(object sender, Plugin.BLE.Abstractions.EventArgs.DeviceEventArgs e)
         {
@@ -330,7 +336,14 @@ namespace GARRIVAN.Sensor.BLE
             ConnectedDevice = GetDeviceById(e.Device.Id);
             Logger?.LogInformation("BLE: Connected to Device with ID = {0}!", e.Device.Id);
             DeviceConnectedEvent?.Invoke(this, new EventArgs.SensorDeviceEventArgs(ConnectedDevice.Device));
-            await DiscoverServices();
+            try
+            {
+                await DiscoverServices();
+            }
+            catch (System.Exception ex)
+            {
+                Logger?.LogError(ex, "BLE: Failed to discover services of Device with ID = {0}", e.Device.Id);
+            }
         }
 
         private void Characteristic_ValueUpdated(object sender, Plugin.BLE.Abstractions.EventArgs.CharacteristicUpdatedEventArgs e)

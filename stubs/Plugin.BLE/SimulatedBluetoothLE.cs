@@ -213,6 +213,8 @@ namespace Plugin.BLE
 
         public Task<IReadOnlyList<IService>> GetServicesAsync()
         {
+            if (Sensor.FailServiceDiscovery)
+                throw new InvalidOperationException($"{Sensor.Name} did not give its services");
             return Task.FromResult(Link?.Services ?? Array.Empty<IService>());
         }
     }

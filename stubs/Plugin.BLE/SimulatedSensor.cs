@@ -142,6 +142,16 @@ namespace Plugin.BLE
         /// </summary>
         public ushort RefuseUpdateWith { get; set; }
 
+        /// <summary>
+        /// Connection attempts still to fail with link error 133.
+        /// </summary>
+        public int LinkErrors { get; set; }
+
+        /// <summary>
+        /// True: the app's service discovery on a new link fails.
+        /// </summary>
+        public bool FailServiceDiscovery { get; set; }
+
         private uint ApplicationBase => IsFDP ? 0x08008000u : 0x08002C00u;
 
         #region radio
@@ -195,6 +205,11 @@ namespace Plugin.BLE
             {
                 if (owner != adapter || link != null)
                     throw new InvalidOperationException($"{Name} is not advertising");
+                if (LinkErrors > 0)
+                {
+                    LinkErrors--;
+                    throw new InvalidOperationException("GattCallback error: 133");
+                }
                 link = new SimulatedLink(this, adapter, device);
                 var gatt = IsSensorMode ? SensorGatt : IsFDP ? FDPBootLoaderGatt : FSPBootLoaderGatt;
                 var roles = IsSensorMode

@@ -13,7 +13,7 @@ namespace GARRIVAN.Sensor.Tests
     /// <summary>
     /// The sensor service as the app builds it against simulated sensors, a fresh adapter for each
     /// test: what no job test pins (the level rounding, continuous dimming read back, the 10 V delay
-    /// flag, the name decode that stops at the first zero).
+    /// flag, the name decode that stops at the first zero, links that fail).
     /// </summary>
     [Collection("Process")]
     public class BluetoothTests : IDisposable
@@ -99,6 +99,23 @@ namespace GARRIVAN.Sensor.Tests
             await reply;
 
             Assert.Equal("Lab 3", fsp.Name);
+        }
+
+        [Fact]
+        public async Task LinkError133IsRetriedAFewTimesAndAFailedDiscoveryLeavesALinkToEnd()
+        {
+            await ble.StartScan();
+            await ble.StopScan();
+            office.LinkErrors = 10;
+            var failed = await Assert.ThrowsAnyAsync<Exception>(() => ble.Connect(office.Id));
+            Assert.Equal("GattCallback error: 133", failed.InnerException.Message);
+
+            office.LinkErrors = 2;
+            office.FailServiceDiscovery = true;
+            await ble.Connect(office.Id);
+            office.FailServiceDiscovery = false;
+            await ble.Disconnect();
+            await ConnectAndLogIn(office);
         }
 
         private async Task<DiscoveredDevice> ConnectAndLogIn(SimulatedSensor unit)
