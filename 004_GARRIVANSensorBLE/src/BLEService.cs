@@ -331,9 +331,12 @@ namespace GARRIVAN.Sensor.BLE
         /// </summary>
         private async void Adapter_DeviceConnected(object sender, Plugin.BLE.Abstractions.EventArgs.DeviceEventArgs e)
         {
-            // Null if the device was not found in the current scan list, for example after
-            // Devices.Clear() on a new scan. In that case the next line throws.
-            ConnectedDevice = GetDeviceById(e.Device.Id);
+            // A device not in the current scan list, for example after Devices.Clear() on a new
+            // scan or one that another instance connected, is not taken as this one's connection.
+            var device = GetDeviceById(e.Device.Id);
+            if (device == null)
+                return;
+            ConnectedDevice = device;
             Logger?.LogInformation("BLE: Connected to Device with ID = {0}!", e.Device.Id);
             DeviceConnectedEvent?.Invoke(this, new EventArgs.SensorDeviceEventArgs(ConnectedDevice.Device));
             try
@@ -377,8 +380,10 @@ namespace GARRIVAN.Sensor.BLE
 
         private void Adapter_DeviceDisconnected(object sender, Plugin.BLE.Abstractions.EventArgs.DeviceEventArgs e)
         {
-            // Assumes a tracked connection exists. A disconnect event that arrives with
-            // ConnectedDevice null throws here.
+            // Only the tracked connection's device ends it; with none, or for another device,
+            // nothing changes here.
+            if (ConnectedDevice == null || !ConnectedDevice.Id.Equals(e.Device.Id))
+                return;
             Logger?.LogInformation("BLE: Disconnected Device with ID = {0} ...", ConnectedDevice.Id);
 
             ConnectedDevice.Device.IsAuthenticated = false;

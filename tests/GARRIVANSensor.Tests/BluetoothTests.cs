@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Diagnostics;
 using System.Threading.Tasks;
 using GARRIVAN.Sensor.BLE;
 using GARRIVAN.Sensor.BLE.Enum;
@@ -13,7 +15,8 @@ namespace GARRIVAN.Sensor.Tests
     /// <summary>
     /// The sensor service as the app builds it against simulated sensors, a fresh adapter for each
     /// test: what no job test pins (the level rounding, continuous dimming read back, the 10 V delay
-    /// flag, the name decode that stops at the first zero, links that fail).
+    /// flag, the name decode that stops at the first zero, links that fail, links that belong to
+    /// another service).
     /// </summary>
     [Collection("Process")]
     public class BluetoothTests : IDisposable
@@ -118,6 +121,29 @@ namespace GARRIVAN.Sensor.Tests
             await ConnectAndLogIn(office);
         }
 
+        [Fact]
+        public async Task AServiceLeavesAloneTheLinksItDidNotMake()
+        {
+            var thrown = new Thrown();
+            Trace.Listeners.Add(thrown);
+            try
+            {
+                await ble.StartScan();
+                await ble.StopScan();
+                // Made after the scan, so none of the sensors is in its list.
+                var other = BLEServiceBuilder.Create().Build();
+                await ble.Connect(office.Id);
+                Assert.True(ble.HasConnection);
+                Assert.False(other.HasConnection);
+                await ble.Disconnect();
+                Assert.Empty(thrown.Lines);
+            }
+            finally
+            {
+                Trace.Listeners.Remove(thrown);
+            }
+        }
+
         private async Task<DiscoveredDevice> ConnectAndLogIn(SimulatedSensor unit)
         {
             await ble.StartScan();
@@ -143,6 +169,18 @@ namespace GARRIVAN.Sensor.Tests
                     seen.TrySetResult(e);
             });
             return seen.Task.WaitAsync(TimeSpan.FromSeconds(30));
+        }
+
+        /// <summary>
+        /// What the adapter stand-in reports of event subscribers that threw.
+        /// </summary>
+        private sealed class Thrown : TraceListener
+        {
+            public List<string> Lines { get; } = new List<string>();
+
+            public override void Write(string message) { }
+
+            public override void WriteLine(string message) => Lines.Add(message);
         }
     }
 }
