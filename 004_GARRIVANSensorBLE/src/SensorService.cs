@@ -105,6 +105,7 @@ namespace GARRIVAN.Sensor.BLE
             catch (SendBytesException ex)
             {
                 Logger?.LogError(ex, "BLE: Failed to Authenticate", string.Empty);
+                throw ex;
             }
             catch (System.Exception ex)
             {

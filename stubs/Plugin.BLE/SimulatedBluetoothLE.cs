@@ -325,7 +325,8 @@ namespace Plugin.BLE
         }
 
         /// <summary>
-        /// Hands a copy of the bytes to the sensor; throws when the link is gone.
+        /// Hands a copy of the bytes to the sensor; throws when the link is gone or the sensor
+        /// fails writes.
         /// </summary>
         public Task<bool> WriteAsync(byte[] data)
         {

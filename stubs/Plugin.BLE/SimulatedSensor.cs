@@ -152,6 +152,11 @@ namespace Plugin.BLE
         /// </summary>
         public bool FailServiceDiscovery { get; set; }
 
+        /// <summary>
+        /// True: every write the app makes fails.
+        /// </summary>
+        public bool FailWrites { get; set; }
+
         private uint ApplicationBase => IsFDP ? 0x08008000u : 0x08002C00u;
 
         #region radio
@@ -260,6 +265,8 @@ namespace Plugin.BLE
             {
                 if (from != link)
                     throw new InvalidOperationException($"{Name} is not connected");
+                if (FailWrites)
+                    throw new InvalidOperationException($"{Name} did not take the write");
                 switch (role)
                 {
                     case SimulatedRole.Write:

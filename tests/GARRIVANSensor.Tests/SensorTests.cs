@@ -60,6 +60,11 @@ namespace GARRIVAN.Sensor.Tests
             Do("back");
             // Without a jobsite the factory password goes, which the Plant sensor no longer takes.
             Shows(Connect("Office 1", "The device did not accept the password"), "Device security");
+
+            // A password that cannot be written is a pairing error.
+            Do("tap Done", "tap Cancel");
+            Bluetooth.Sensors[1].FailWrites = true;
+            Shows(Connect("Hallway 2", "Pairing with the device failed"), "Device security");
         }
 
         [Fact]
