@@ -85,7 +85,8 @@ namespace GARRIVAN.Sensor.BLE
         /// <summary>
         /// Precondition: Device and every characteristic id must be set (BootLoaderLoaded true),
         /// otherwise Device.ProfileType or the .Value reads throw. Blocks are sent later from the
-        /// sequence notifications, not from here.
+        /// sequence notifications, not from here; a failed announcement or subscription raises the
+        /// error event.
         /// </summary>
         public async Task UpdateFirmware(byte[] image)
         {
@@ -129,6 +130,8 @@ namespace GARRIVAN.Sensor.BLE
             catch (SendBytesException e)
             {
                 Logger?.LogError(e, "BLE: UpdateFirmware Failed to start - error: {0}", e.Message);
+                OTAState = BootLoaderOTAState.Error;
+                FirmwareUpdateErrorEvent?.Invoke(this, new SensorDeviceEventArgs(Device));
                 return;
             }
 
@@ -141,6 +144,8 @@ namespace GARRIVAN.Sensor.BLE
             catch (System.Exception e)
             {
                 Logger?.LogError(e, "BLE: UpdateFirmware Failed to ListenToCharacteristic error: {0}", e.Message);
+                OTAState = BootLoaderOTAState.Error;
+                FirmwareUpdateErrorEvent?.Invoke(this, new SensorDeviceEventArgs(Device));
             }
         }
 

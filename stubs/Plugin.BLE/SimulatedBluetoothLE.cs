@@ -313,6 +313,8 @@ namespace Plugin.BLE
 
         public Task StartUpdatesAsync()
         {
+            if (link.Sensor.FailListening)
+                throw new InvalidOperationException($"{link.Sensor.Name} did not start notifying");
             Notifying = true;
             link.Sensor.ListeningStarted(link);
             return Task.CompletedTask;

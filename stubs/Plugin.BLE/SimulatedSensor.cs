@@ -157,6 +157,11 @@ namespace Plugin.BLE
         /// </summary>
         public bool FailWrites { get; set; }
 
+        /// <summary>
+        /// True: the app cannot listen to a characteristic.
+        /// </summary>
+        public bool FailListening { get; set; }
+
         private uint ApplicationBase => IsFDP ? 0x08008000u : 0x08002C00u;
 
         #region radio

@@ -1,3 +1,4 @@
+using System;
 using System.Diagnostics;
 using GARRIVAN.Sensor.Models;
 using Plugin.BLE;
@@ -83,7 +84,7 @@ namespace GARRIVAN.Sensor.Tests
         }
 
         [Fact]
-        public void ASensorInBootLoaderModeUpdatesWithoutLogin_ADeviceErrorShowsAndReturns()
+        public void ASensorInBootLoaderModeUpdatesWithoutLogin_AnUpdateThatFailsShowsAndReturns()
         {
             var stairs = new SimulatedSensor(DeviceType.FDP301, "Stairs", sensorMode: false) { RefuseUpdateWith = 0x00C6 };
             CrossBluetoothLE.Current = new SimulatedBluetoothLE(new[] { stairs });
@@ -93,7 +94,17 @@ namespace GARRIVAN.Sensor.Tests
             Until("The firmware update failed");
             Assert.Equal("Devices", Title(Do("tap Done")));
 
+            // So does an announcement the sensor does not take, and a sequence the app cannot hear.
             stairs.RefuseUpdateWith = 0;
+            foreach (var fail in new Action<bool>[] { on => stairs.FailWrites = on, on => stairs.FailListening = on })
+            {
+                fail(true);
+                Do("tap Scan", "tap Stairs", "tap \"Start update\"");
+                Until("The firmware update failed");
+                Assert.Equal("Devices", Title(Do("tap Done")));
+                fail(false);
+            }
+
             Do("tap Scan", "tap Stairs", "tap \"Start update\"");
             Until("updated successfully");
             Assert.Equal(512, stairs.Firmware.Length);
