@@ -552,6 +552,8 @@ namespace GARRIVAN.Sensor.BLE
                     // The fade rate byte indexes FadeRateSteps directly and must be between 0 and
                     // 15.
                     fdpProfile.FadeRate = FadeRateSteps[payload[10]];
+
+                    ProfileUpdatedEvent?.Invoke(this, new SensorDeviceEventArgs(Device));
                     break;
                 case SensorBLEMessageID.FSPSensorConfigurationInfo:
                     var fspProfile = Device.Profile;

@@ -82,8 +82,10 @@ namespace GARRIVAN.Sensor.Tests
 
             await sensor.UploadProfile(changed);
             var reply = Reply(SensorBLEMessageID.FDPSensorConfigurationInfo);
+            var updated = Next<SensorDeviceEventArgs>(h => sensor.ProfileUpdatedEvent += h);
             await sensor.GetProfile();
             await reply;
+            Assert.Same(fdp, (await updated).Device);
 
             var read = (FDPProfile)fdp.Profile;
             Assert.Equal(80, read.HighModeFDP);
