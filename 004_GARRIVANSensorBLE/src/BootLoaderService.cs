@@ -154,11 +154,12 @@ namespace GARRIVAN.Sensor.BLE
         #region Event handler
 
         /// <summary>
-        /// Clears every id so BootLoaderLoaded cannot be met again until the bootloader service and
-        /// characteristics are found anew.
+        /// Clears BootLoaderLoaded and every id, so it cannot be met again until the bootloader
+        /// service and characteristics are found anew.
         /// </summary>
         private void Bluetooth_DeviceDisconnectedEvent(object sender, SensorDeviceEventArgs e)
         {
+            BootLoaderLoaded = false;
             Device = null;
             BootLoaderServiceId = null;
             ImageCharacteristicId = null;

@@ -15,20 +15,21 @@ namespace GARRIVAN.Sensor.Tests
     /// <summary>
     /// The sensor service as the app builds it against simulated sensors, a fresh adapter for each
     /// test: what no job test pins (the level rounding, continuous dimming read back, the 10 V delay
-    /// flag, the name decode that stops at the first zero, links that fail, links that belong to
-    /// another service).
+    /// flag, the name decode that stops at the first zero, links that fail or belong to another
+    /// service, the boot loader's state once its link ends).
     /// </summary>
     [Collection("Process")]
     public class BluetoothTests : IDisposable
     {
         private readonly SimulatedSensor office = new SimulatedSensor(DeviceType.FSP301, "Office 1", continuousDimming: true);
         private readonly SimulatedSensor hallway = new SimulatedSensor(DeviceType.FDP301, "Hallway 2");
+        private readonly SimulatedSensor stairs = new SimulatedSensor(DeviceType.FDP301, "Stairs", sensorMode: false);
         private readonly IBLEService ble;
         private readonly ISensorService sensor;
 
         public BluetoothTests()
         {
-            CrossBluetoothLE.Current = new SimulatedBluetoothLE(new[] { office, hallway });
+            CrossBluetoothLE.Current = new SimulatedBluetoothLE(new[] { office, hallway, stairs });
             ble = BLEServiceBuilder.Create().Build();
             sensor = SensorServiceBuilder.Create().WithBLEService(ble).Build();
         }
@@ -144,6 +145,18 @@ namespace GARRIVAN.Sensor.Tests
             {
                 Trace.Listeners.Remove(thrown);
             }
+        }
+
+        [Fact]
+        public async Task TheBootLoaderIsNoLongerLoadedOnceItsLinkEnds()
+        {
+            var bootLoader = BootLoaderServiceBuilder.Create().WithBLEService(ble).Build();
+            await ble.StartScan();
+            await ble.StopScan();
+            await ble.Connect(stairs.Id);
+            Assert.True(bootLoader.BootLoaderLoaded);
+            await ble.Disconnect();
+            Assert.False(bootLoader.BootLoaderLoaded);
         }
 
         private async Task<DiscoveredDevice> ConnectAndLogIn(SimulatedSensor unit)
