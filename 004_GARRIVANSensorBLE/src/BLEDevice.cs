@@ -101,7 +101,7 @@ namespace GARRIVAN.Sensor.BLE
                 {
                     data = scanDevice.AdvertisementRecords.First(x => (int)x.Type == 0xFF).Data;
 
-                    fw = Crc32Algorithm.Compute(data.Skip(data.Count() - 6).ToArray()).ToString().Substring(0, 6);
+                    fw = Crc32Algorithm.Compute(data.Skip(data.Count() - 6).ToArray()).ToString("D6").Substring(0, 6);
 
                     if (name.Length > 11)
                         name = name.Substring(0, 11);
