@@ -95,6 +95,7 @@ namespace GARRIVAN.Sensor.BLE
             await Task.Delay(2000);
 
             Image = image;
+            Percent = 0;
             uint dataLen = (uint)image.Length;
             // Length is rounded up to whole 16-byte blocks, e.g. a 1000-byte image gives 63 blocks
             // and an announced length of 1008.
