@@ -85,7 +85,8 @@ namespace GARRIVAN.Sensor.BLE
         /// <summary>
         /// Precondition: Device and every characteristic id must be set (BootLoaderLoaded true),
         /// otherwise Device.ProfileType or the .Value reads throw. Blocks are sent later from the
-        /// sequence notifications, not from here.
+        /// sequence notifications, not from here; a failed announcement or subscription raises the
+        /// error event.
         /// </summary>
         public async Task UpdateFirmware(byte[] image)
         {
@@ -94,6 +95,7 @@ namespace GARRIVAN.Sensor.BLE
             await Task.Delay(2000);
 
             Image = image;
+            Percent = 0;
             uint dataLen = (uint)image.Length;
             // Length is rounded up to whole 16-byte blocks, e.g. a 1000-byte image gives 63 blocks
             // and an announced length of 1008.
@@ -129,6 +131,8 @@ namespace GARRIVAN.Sensor.BLE
             catch (SendBytesException e)
             {
                 Logger?.LogError(e, "BLE: UpdateFirmware Failed to start - error: {0}", e.Message);
+                OTAState = BootLoaderOTAState.Error;
+                FirmwareUpdateErrorEvent?.Invoke(this, new SensorDeviceEventArgs(Device));
                 return;
             }
 
@@ -141,6 +145,8 @@ namespace GARRIVAN.Sensor.BLE
             catch (System.Exception e)
             {
                 Logger?.LogError(e, "BLE: UpdateFirmware Failed to ListenToCharacteristic error: {0}", e.Message);
+                OTAState = BootLoaderOTAState.Error;
+                FirmwareUpdateErrorEvent?.Invoke(this, new SensorDeviceEventArgs(Device));
             }
         }
 
@@ -149,11 +155,12 @@ namespace GARRIVAN.Sensor.BLE
         #region Event handler
 
         /// <summary>
-        /// Clears every id so BootLoaderLoaded cannot be met again until the bootloader service and
-        /// characteristics are found anew.
+        /// Clears BootLoaderLoaded and every id, so it cannot be met again until the bootloader
+        /// service and characteristics are found anew.
         /// </summary>
         private void Bluetooth_DeviceDisconnectedEvent(object sender, SensorDeviceEventArgs e)
         {
+            BootLoaderLoaded = false;
             Device = null;
             BootLoaderServiceId = null;
             ImageCharacteristicId = null;

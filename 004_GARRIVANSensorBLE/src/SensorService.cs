@@ -105,6 +105,7 @@ namespace GARRIVAN.Sensor.BLE
             catch (SendBytesException ex)
             {
                 Logger?.LogError(ex, "BLE: Failed to Authenticate", string.Empty);
+                throw ex;
             }
             catch (System.Exception ex)
             {
@@ -551,6 +552,8 @@ namespace GARRIVAN.Sensor.BLE
                     // The fade rate byte indexes FadeRateSteps directly and must be between 0 and
                     // 15.
                     fdpProfile.FadeRate = FadeRateSteps[payload[10]];
+
+                    ProfileUpdatedEvent?.Invoke(this, new SensorDeviceEventArgs(Device));
                     break;
                 case SensorBLEMessageID.FSPSensorConfigurationInfo:
                     var fspProfile = Device.Profile;

@@ -213,6 +213,8 @@ namespace Plugin.BLE
 
         public Task<IReadOnlyList<IService>> GetServicesAsync()
         {
+            if (Sensor.FailServiceDiscovery)
+                throw new InvalidOperationException($"{Sensor.Name} did not give its services");
             return Task.FromResult(Link?.Services ?? Array.Empty<IService>());
         }
     }
@@ -311,6 +313,8 @@ namespace Plugin.BLE
 
         public Task StartUpdatesAsync()
         {
+            if (link.Sensor.FailListening)
+                throw new InvalidOperationException($"{link.Sensor.Name} did not start notifying");
             Notifying = true;
             link.Sensor.ListeningStarted(link);
             return Task.CompletedTask;
@@ -323,7 +327,8 @@ namespace Plugin.BLE
         }
 
         /// <summary>
-        /// Hands a copy of the bytes to the sensor; throws when the link is gone.
+        /// Hands a copy of the bytes to the sensor; throws when the link is gone or the sensor
+        /// fails writes.
         /// </summary>
         public Task<bool> WriteAsync(byte[] data)
         {

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Diagnostics;
 using System.Threading.Tasks;
 using GARRIVAN.Sensor.BLE;
 using GARRIVAN.Sensor.BLE.Enum;
@@ -13,19 +15,21 @@ namespace GARRIVAN.Sensor.Tests
     /// <summary>
     /// The sensor service as the app builds it against simulated sensors, a fresh adapter for each
     /// test: what no job test pins (the level rounding, continuous dimming read back, the 10 V delay
-    /// flag, the name decode that stops at the first zero).
+    /// flag, the name decode that stops at the first zero, links that fail or belong to another
+    /// service, the boot loader's state once its link ends).
     /// </summary>
     [Collection("Process")]
     public class BluetoothTests : IDisposable
     {
         private readonly SimulatedSensor office = new SimulatedSensor(DeviceType.FSP301, "Office 1", continuousDimming: true);
         private readonly SimulatedSensor hallway = new SimulatedSensor(DeviceType.FDP301, "Hallway 2");
+        private readonly SimulatedSensor stairs = new SimulatedSensor(DeviceType.FDP301, "Stairs", sensorMode: false);
         private readonly IBLEService ble;
         private readonly ISensorService sensor;
 
         public BluetoothTests()
         {
-            CrossBluetoothLE.Current = new SimulatedBluetoothLE(new[] { office, hallway });
+            CrossBluetoothLE.Current = new SimulatedBluetoothLE(new[] { office, hallway, stairs });
             ble = BLEServiceBuilder.Create().Build();
             sensor = SensorServiceBuilder.Create().WithBLEService(ble).Build();
         }
@@ -79,8 +83,10 @@ namespace GARRIVAN.Sensor.Tests
 
             await sensor.UploadProfile(changed);
             var reply = Reply(SensorBLEMessageID.FDPSensorConfigurationInfo);
+            var updated = Next<SensorDeviceEventArgs>(h => sensor.ProfileUpdatedEvent += h);
             await sensor.GetProfile();
             await reply;
+            Assert.Same(fdp, (await updated).Device);
 
             var read = (FDPProfile)fdp.Profile;
             Assert.Equal(80, read.HighModeFDP);
@@ -99,6 +105,58 @@ namespace GARRIVAN.Sensor.Tests
             await reply;
 
             Assert.Equal("Lab 3", fsp.Name);
+        }
+
+        [Fact]
+        public async Task LinkError133IsRetriedAFewTimesAndAFailedDiscoveryLeavesALinkToEnd()
+        {
+            await ble.StartScan();
+            await ble.StopScan();
+            office.LinkErrors = 10;
+            var failed = await Assert.ThrowsAnyAsync<Exception>(() => ble.Connect(office.Id));
+            Assert.Equal("GattCallback error: 133", failed.InnerException.Message);
+
+            office.LinkErrors = 2;
+            office.FailServiceDiscovery = true;
+            await ble.Connect(office.Id);
+            office.FailServiceDiscovery = false;
+            await ble.Disconnect();
+            await ConnectAndLogIn(office);
+        }
+
+        [Fact]
+        public async Task AServiceLeavesAloneTheLinksItDidNotMake()
+        {
+            var thrown = new Thrown();
+            Trace.Listeners.Add(thrown);
+            try
+            {
+                await ble.StartScan();
+                await ble.StopScan();
+                // Made after the scan, so none of the sensors is in its list.
+                var other = BLEServiceBuilder.Create().Build();
+                await ble.Connect(office.Id);
+                Assert.True(ble.HasConnection);
+                Assert.False(other.HasConnection);
+                await ble.Disconnect();
+                Assert.Empty(thrown.Lines);
+            }
+            finally
+            {
+                Trace.Listeners.Remove(thrown);
+            }
+        }
+
+        [Fact]
+        public async Task TheBootLoaderIsNoLongerLoadedOnceItsLinkEnds()
+        {
+            var bootLoader = BootLoaderServiceBuilder.Create().WithBLEService(ble).Build();
+            await ble.StartScan();
+            await ble.StopScan();
+            await ble.Connect(stairs.Id);
+            Assert.True(bootLoader.BootLoaderLoaded);
+            await ble.Disconnect();
+            Assert.False(bootLoader.BootLoaderLoaded);
         }
 
         private async Task<DiscoveredDevice> ConnectAndLogIn(SimulatedSensor unit)
@@ -126,6 +184,18 @@ namespace GARRIVAN.Sensor.Tests
                     seen.TrySetResult(e);
             });
             return seen.Task.WaitAsync(TimeSpan.FromSeconds(30));
+        }
+
+        /// <summary>
+        /// What the adapter stand-in reports of event subscribers that threw.
+        /// </summary>
+        private sealed class Thrown : TraceListener
+        {
+            public List<string> Lines { get; } = new List<string>();
+
+            public override void Write(string message) { }
+
+            public override void WriteLine(string message) => Lines.Add(message);
         }
     }
 }
