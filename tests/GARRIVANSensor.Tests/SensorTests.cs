@@ -148,7 +148,13 @@ namespace GARRIVAN.Sensor.Tests
             Assert.Equal("Office 1", Bluetooth.Sensors[0].Name);
             Do("tap Done", "type \"Device name\" \"Lobby North Wing\"", "tap EditNameButton");
             Assert.Equal("Lobby North", Bluetooth.Sensors[0].Name);
-            Shows(Do("back", "back", "tap Scan"), "row: Lobby North");
+            // A name the sensor does not take is reported, and the page keeps the sensor's name.
+            Bluetooth.Sensors[0].FailWrites = true;
+            var failed = Do("tap EditNameButton", "type \"Device name\" Lab", "tap EditNameButton");
+            Shows(failed, "The device's name could not be changed");
+            Assert.Equal("Lobby North", Title(failed));
+            Bluetooth.Sensors[0].FailWrites = false;
+            Shows(Do("tap Done", "back", "back", "tap Scan"), "row: Lobby North");
         }
 
         [Fact]
