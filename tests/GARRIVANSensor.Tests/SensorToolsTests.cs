@@ -45,7 +45,7 @@ namespace GARRIVAN.Sensor.Tests
             Connected();
             Shows(Do("tap Controls"), "Test mode | Off");
             Do("tap \"Test mode\"", "slide PropertySlider 2");
-            Shows(Do("tap Start"), "2 min", "11");
+            Shows(Do("tap Start", "wait 1"), "2 min", "11");
             Assert.InRange(Office.TestModeSeconds, 100, 120);
             Shows(Do("wait 1", "tap Done"), "Test mode | 1");
         }
