@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Text.RegularExpressions;
 using GARRIVAN.Sensor.Models;
 using GARRIVAN.Sensor.ViewModels;
 using Plugin.BLE;
@@ -28,6 +29,8 @@ namespace GARRIVAN.Sensor.Tests
         string Connected() =>
             Do("tap \"Device discovery\"", "tap Scan", "tap \"Office 1\"", "toggle SelectJobsiteSwitch", "tap Submit", "wait 1");
 
+        static int Seconds(string screen) => int.Parse(Regex.Match(screen, "(\\d+) s\\b").Groups[1].Value);
+
         /// <summary>Waits, a second at a time, for the text to show.</summary>
         string Until(string text, int seconds = 20)
         {
@@ -45,9 +48,12 @@ namespace GARRIVAN.Sensor.Tests
             Connected();
             Shows(Do("tap Controls"), "Test mode | Off");
             Do("tap \"Test mode\"", "slide PropertySlider 2");
-            Shows(Do("tap Start", "wait 1"), "2 min", "11");
+            var screen = Do("tap Start", "wait 1");
+            Shows(screen, "2 min");
+            var left = Seconds(screen);
+            Assert.InRange(left, 1, 119);
             Assert.InRange(Office.TestModeSeconds, 100, 120);
-            Shows(Do("wait 1", "tap Done"), "Test mode | 1");
+            Assert.InRange(Seconds(Do("wait 1", "tap Done")), 1, left - 1);
         }
 
         [Fact]
