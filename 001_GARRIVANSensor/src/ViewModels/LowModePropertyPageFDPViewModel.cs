@@ -182,8 +182,6 @@ namespace GARRIVAN.Sensor.ViewModels
                 // of the stored value.
                 SliderValue = Profile.LowModeEnabledFDP ? Profile.LowModeFDP : FDPProfile.DefaultProfile.LowModeFDP;
             }
-            if (parameters.ContainsKey("ShowTestLevel"))
-                ShowTestLevel = parameters.GetValue<bool>("ShowTestLevel");
             // A passed Title takes priority; otherwise the profile name is used, and it is null
             // when no profile was passed.
             Title = parameters.ContainsKey("Title") ? parameters.GetValue<string>("Title") : Profile?.Name;

@@ -186,8 +186,6 @@ namespace GARRIVAN.Sensor.ViewModels
                 // level.
                 SliderValue = Profile.LowModeEnabled ? Profile.LowMode : FSPProfile.DefaultProfile.LowMode;
             }
-            if (parameters.ContainsKey("ShowTestLevel"))
-                ShowTestLevel = parameters.GetValue<bool>("ShowTestLevel");
             // A passed Title takes priority; otherwise the profile name is used, and it is null
             // when no profile was passed.
             Title = parameters.ContainsKey("Title") ? parameters.GetValue<string>("Title") : Profile?.Name;
