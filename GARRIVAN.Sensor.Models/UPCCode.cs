@@ -114,9 +114,9 @@ namespace GARRIVAN.Sensor.Models
         {
         }
 
-        public UPCCode(DeviceType deviceType, string catatonNumber, string upc)
+        public UPCCode(DeviceType deviceType, string catalogNumber, string upc)
         {
-            CatalogNumber = catatonNumber;
+            CatalogNumber = catalogNumber;
             UPC = upc;
             this.DeviceType = deviceType;
             // UPC's setter has already filled Bytes, so this call repeats that work.
