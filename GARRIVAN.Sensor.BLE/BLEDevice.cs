@@ -94,14 +94,14 @@ namespace GARRIVAN.Sensor.BLE
                 // parse hardware version
                 DeviceType deviceType = (DeviceType)(int.Parse(customData.Substring(2, 2), NumberStyles.HexNumber));
 
-                // parse firmware version
-                string fw = null;
+                // parse pairing PIN
+                string pin = null;
 
-                if (scanDevice.AdvertisementRecords.Any(x => (int)x.Type == 0xFF))
+                if (scanDevice.AdvertisementRecords.Any(x => x.Type == AdvertisementRecordType.ManufacturerSpecificData))
                 {
-                    data = scanDevice.AdvertisementRecords.First(x => (int)x.Type == 0xFF).Data;
+                    data = scanDevice.AdvertisementRecords.First(x => x.Type == AdvertisementRecordType.ManufacturerSpecificData).Data;
 
-                    fw = Crc32Algorithm.Compute(data.Skip(data.Count() - 6).ToArray()).ToString("D6").Substring(0, 6);
+                    pin = Crc32Algorithm.Compute(data.Skip(data.Count() - 6).ToArray()).ToString("D6").Substring(0, 6);
 
                     if (name.Length > 11)
                         name = name.Substring(0, 11);
@@ -113,8 +113,8 @@ namespace GARRIVAN.Sensor.BLE
                     Name = name,
                     SignalStrength = CalculateSignalStrength(scanDevice.Rssi),
                     FirmwareVersion = string.Empty,
-                    Pin = fw,
-                    IsSB327Appropriate = !string.IsNullOrWhiteSpace(fw),
+                    Pin = pin,
+                    IsSB327Appropriate = !string.IsNullOrWhiteSpace(pin),
                     IsSensorMode = sensorMode
                 };
             }
@@ -135,10 +135,10 @@ namespace GARRIVAN.Sensor.BLE
 
         public static string GenerateFirmwareVersionPlaceholder(DiscoveredDevice device)
         {
-            PreSB327FirmwareVersion version = (PreSB327FirmwareVersion)(byte)device.DeviceType;
-            string x = ((DescriptionAttribute)typeof(PreSB327FirmwareVersion).GetField(version.ToString()).GetCustomAttribute(typeof(DescriptionAttribute))).Description;
+            PreSB327FirmwareVersion version = (PreSB327FirmwareVersion)device.DeviceType;
+            string description = ((DescriptionAttribute)typeof(PreSB327FirmwareVersion).GetField(version.ToString()).GetCustomAttribute(typeof(DescriptionAttribute))).Description;
 
-            return ((device.IsSB327Appropriate) ? ">" : "<") + x;
+            return ((device.IsSB327Appropriate) ? ">" : "<") + description;
         }
     }
 }
