@@ -132,12 +132,12 @@ namespace GARRIVAN.Sensor.BLE
 
         public async Task GetProfile()
         {
-            // The request byte depends on profile type: 0x01 for FSP, 0x16 otherwise.
-            var deviceTypeId = 0x16;
+            // The request names the FSP configuration message for FSP, the FDP one otherwise.
+            var profileMessageId = SensorBLEMessageID.FDPSensorConfigurationInfo;
             if (Device.ProfileType == ProfileType.FSP)
-                deviceTypeId = 0x01;
+                profileMessageId = SensorBLEMessageID.FSPSensorConfigurationInfo;
 
-            var messageBytes = GenerateMessage(SensorBLEMessageID.RequestMessage, new byte[] { (byte)deviceTypeId });
+            var messageBytes = GenerateMessage(SensorBLEMessageID.RequestMessage, new byte[] { (byte)profileMessageId });
             Logger?.LogInformation("BLE: Request {0} Profile data", Device.ProfileType);
             try
             {
@@ -432,7 +432,7 @@ namespace GARRIVAN.Sensor.BLE
                     AuthenticationChangedEvent?.Invoke(this, new SensorDeviceEventArgs(Device));
                     break;
                 case SensorBLEMessageID.LoadLevel:
-                    Device.DimmerLevel = (int)payload[0];
+                    Device.DimmerLevel = payload[0];
                     break;
                 case SensorBLEMessageID.LightSensorLevel:
                     var lsLower = payload[0];
@@ -492,10 +492,10 @@ namespace GARRIVAN.Sensor.BLE
                     break;
                 case SensorBLEMessageID.FDPSensorConfigurationInfo:
                     var fdpProfile = Device.Profile as FDPProfile;
-                    fdpProfile.HighModeFDP = (int)payload[0];
+                    fdpProfile.HighModeFDP = payload[0];
                     fdpProfile.LowModeEnabledFDP = !(payload[1] == 0xff);
                     if (fdpProfile.LowModeEnabledFDP)
-                        fdpProfile.LowModeFDP = (int)payload[1];
+                        fdpProfile.LowModeFDP = payload[1];
                     fdpProfile.TimeDelayDALIEnabled = !(payload[11] == 0xff);
                     if (fdpProfile.TimeDelayDALIEnabled)
                     {
@@ -505,7 +505,7 @@ namespace GARRIVAN.Sensor.BLE
                         fdpProfile.TimeDelayDALIMinutes = payload[11] / 6;
                         fdpProfile.TimeDelayDALISeconds = (payload[11] - (fdpProfile.TimeDelayDALIMinutes * 6)) * 10;
                     }
-                    fdpProfile.TimeDelay10VMinutes = (int)payload[2];
+                    fdpProfile.TimeDelay10VMinutes = payload[2];
                     // The 10 V delay is enabled for 1 to 30 minutes, the 10 V maximum.
                     fdpProfile.TimeDelay10VEnabled = fdpProfile.TimeDelay10VMinutes > 0 && (fdpProfile.TimeDelay10VMinutes <= 30);
                     fdpProfile.CutOffEnabled = payload[3] != 0;
@@ -520,7 +520,7 @@ namespace GARRIVAN.Sensor.BLE
                         }
                         else
                         {
-                            fdpProfile.CutOffMinutes = (int)payload[3];
+                            fdpProfile.CutOffMinutes = payload[3];
                             fdpProfile.CutOffHours = 0;
                         }
                     }
@@ -532,17 +532,17 @@ namespace GARRIVAN.Sensor.BLE
                         // is left unchanged. 0 means hold-off is off.
                         fdpProfile.HoldOffAutoDisabled = !(payload[5] == 0xff);
                         if (fdpProfile.HoldOffAutoDisabled)
-                            fdpProfile.HoldOff = (int)payload[5];
+                            fdpProfile.HoldOff = payload[5];
                     }
                     fdpProfile.RampUpEnabled = payload[6] != 0;
                     if (fdpProfile.RampUpEnabled)
-                        fdpProfile.RampUp = (int)payload[6];
+                        fdpProfile.RampUp = payload[6];
                     fdpProfile.FadeDownEnabled = payload[7] != 0;
                     if (fdpProfile.FadeDownEnabled)
-                        fdpProfile.FadeDown = (int)payload[7];
+                        fdpProfile.FadeDown = payload[7];
                     fdpProfile.PhotoCellEnabled = payload[8] != 0;
                     if (fdpProfile.PhotoCellEnabled)
-                        fdpProfile.PhotoCell = (int)payload[8];
+                        fdpProfile.PhotoCell = payload[8];
                     // Fade time value 0 marks extended mode. Any other value indexes
                     // FadeTimeSteps, so a byte above 15 throws, and ReadMessage rethrows that as
                     // ReadMessageException.
@@ -565,7 +565,7 @@ namespace GARRIVAN.Sensor.BLE
                     fspProfile.LowModeEnabled = !(payload[1] == 0xff);
                     if (fspProfile.LowModeEnabled)
                         fspProfile.LowMode = Math.Round(payload[1] / 10.0f, 1);
-                    fspProfile.TimeDelay = (int)payload[2];
+                    fspProfile.TimeDelay = payload[2];
                     fspProfile.CutOffEnabled = payload[3] != 0;
                     if (fspProfile.CutOffEnabled)
                     {
@@ -576,7 +576,7 @@ namespace GARRIVAN.Sensor.BLE
                         }
                         else
                         {
-                            fspProfile.CutOffMinutes = (int)payload[3];
+                            fspProfile.CutOffMinutes = payload[3];
                             fspProfile.CutOffHours = 0;
                         }
                     }
@@ -586,17 +586,17 @@ namespace GARRIVAN.Sensor.BLE
                     {
                         fspProfile.HoldOffAutoDisabled = !(payload[5] == 0xff);
                         if (fspProfile.HoldOffAutoDisabled)
-                            fspProfile.HoldOff = (int)payload[5];
+                            fspProfile.HoldOff = payload[5];
                     }
                     fspProfile.RampUpEnabled = payload[6] != 0;
                     if (fspProfile.RampUpEnabled)
-                        fspProfile.RampUp = (int)payload[6];
+                        fspProfile.RampUp = payload[6];
                     fspProfile.FadeDownEnabled = payload[7] != 0;
                     if (fspProfile.FadeDownEnabled)
-                        fspProfile.FadeDown = (int)payload[7];
+                        fspProfile.FadeDown = payload[7];
                     fspProfile.PhotoCellEnabled = payload[8] != 0;
                     if (fspProfile.PhotoCellEnabled)
-                        fspProfile.PhotoCell = (int)payload[8];
+                        fspProfile.PhotoCell = payload[8];
 
                     ProfileUpdatedEvent?.Invoke(this, new SensorDeviceEventArgs(Device));
                     break;
