@@ -102,23 +102,23 @@ namespace GARRIVAN.Sensor.BLE
             TotalSequences = (int)Math.Ceiling((float)dataLen / 16);
             dataLen = (uint)(TotalSequences * 16);
 
-            List<byte> val = new List<byte>();
+            List<byte> newImageInfo = new List<byte>();
             // Message layout: op code, then announced length as 4 bytes, then for FSP and
             // FDP profiles a 4-byte address, all in the machine's byte order from
             // BitConverter.
-            val.Add(3); // Op code
-            val.AddRange(BitConverter.GetBytes(dataLen));
+            newImageInfo.Add((byte)BootLoaderBLEMessageID.NewImageInfo); // Op code
+            newImageInfo.AddRange(BitConverter.GetBytes(dataLen));
 
             if (Device.ProfileType == ProfileType.FSP)
             {
-                val.AddRange(BitConverter.GetBytes(0x08002C00u));
+                newImageInfo.AddRange(BitConverter.GetBytes((uint)BootLoaderBLEMessageID.FSPBaseAddress));
             }
             else if (Device.ProfileType == ProfileType.FDP)
             {
-                val.AddRange(BitConverter.GetBytes(0x08008000u));
+                newImageInfo.AddRange(BitConverter.GetBytes((uint)BootLoaderBLEMessageID.FDPBaseAddress));
             }
 
-            Logger?.LogDebug("BLE: Initiate Firmware Update with message = [{0}]", BitConverter.ToString(val.ToArray()));
+            Logger?.LogDebug("BLE: Initiate Firmware Update with message = [{0}]", BitConverter.ToString(newImageInfo.ToArray()));
 
             // Set before sending so the first sequence notification, which may arrive right after
             // the write, is handled as the start of programming.
@@ -126,7 +126,7 @@ namespace GARRIVAN.Sensor.BLE
 
             try
             {
-                await this.BLEService.SendBytes(NewImageCharacteristicId.Value, val.ToArray());
+                await this.BLEService.SendBytes(NewImageCharacteristicId.Value, newImageInfo.ToArray());
             }
             catch (SendBytesException e)
             {
@@ -226,11 +226,11 @@ namespace GARRIVAN.Sensor.BLE
                             // Progress is the share of blocks the device has accepted, e.g. 31 of
                             // 63 gives 49; the event is raised only when the whole percent
                             // changes.
-                            var p = (int)(((double)nextSequenceNumber / TotalSequences) * 100);
-                            if (p != Percent)
+                            var percent = (int)(((double)nextSequenceNumber / TotalSequences) * 100);
+                            if (percent != Percent)
                             {
-                                Percent = p;
-                                FirmwareUpdateProgressChangedEvent?.Invoke(this, new FirmwareUpdateEventArgs(p, null));
+                                Percent = percent;
+                                FirmwareUpdateProgressChangedEvent?.Invoke(this, new FirmwareUpdateEventArgs(percent, null));
                             }
                             switch (OTAState)
                             {
