@@ -51,7 +51,7 @@ namespace GARRIVAN.Sensor.API.Manager
         //
         public async Task<RegistrationResult> Register(string email, string password, string firstName, string lastName, string phoneNumber)
         {
-            var x = await API.Register(new RegisterContent
+            var response = await API.Register(new RegisterContent
             {
                 Email = email,
                 Password = password,
@@ -62,7 +62,7 @@ namespace GARRIVAN.Sensor.API.Manager
 
             // A failed response is expected to be an ErrorCloudResponse; any other type makes this
             // cast throw.
-            return new RegistrationResult(x.IsSuccessfulResponse, x.IsSuccessfulResponse ? string.Empty : ((Cloud.Response.ErrorCloudResponse)x).Message);
+            return new RegistrationResult(response.IsSuccessfulResponse, response.IsSuccessfulResponse ? string.Empty : ((Cloud.Response.ErrorCloudResponse)response).Message);
         }
 
         //
@@ -138,9 +138,9 @@ namespace GARRIVAN.Sensor.API.Manager
             // bool.ToString gives "True" or "False", so this sends "true" or "false".
             updates.Add(new CloudUpdate() { Element = "preferEmail", Value = preferEmail.ToString().ToLower() });
 
-            var x = await API.Update(updates);
+            var response = await API.Update(updates);
 
-            if (x.IsSuccessfulResponse)
+            if (response.IsSuccessfulResponse)
             {
                 // After a successful change, RememberedEmail follows the new address even if the
                 // user never chose to be remembered.
@@ -154,7 +154,7 @@ namespace GARRIVAN.Sensor.API.Manager
                 }
             }
 
-            return new UpdateResult(x.IsSuccessfulResponse, x.IsSuccessfulResponse ? string.Empty : ((Cloud.Response.ErrorCloudResponse)x).Message);
+            return new UpdateResult(response.IsSuccessfulResponse, response.IsSuccessfulResponse ? string.Empty : ((Cloud.Response.ErrorCloudResponse)response).Message);
         }
 
         //
@@ -163,8 +163,8 @@ namespace GARRIVAN.Sensor.API.Manager
         public async Task<UpdateResult> Update(string password)
         {
             var updates = new List<CloudUpdate>() { new CloudUpdate() { Element = "password", Value = password } };
-            var x = await API.Update(updates);
-            return new UpdateResult(x.IsSuccessfulResponse, x.IsSuccessfulResponse ? string.Empty : ((Cloud.Response.ErrorCloudResponse)x).Message);
+            var response = await API.Update(updates);
+            return new UpdateResult(response.IsSuccessfulResponse, response.IsSuccessfulResponse ? string.Empty : ((Cloud.Response.ErrorCloudResponse)response).Message);
         }
 
         //
@@ -172,17 +172,17 @@ namespace GARRIVAN.Sensor.API.Manager
         //
         public async Task<UserInfoResult> GetUserInfo()
         {
-            var x = await API.Info();
+            var response = await API.Info();
 
-            if (!x.IsSuccessfulResponse)
+            if (!response.IsSuccessfulResponse)
             {
-                return new UserInfoResult(x.IsSuccessfulResponse, x.IsSuccessfulResponse ? string.Empty : ((Cloud.Response.ErrorCloudResponse)x).Message);
+                return new UserInfoResult(response.IsSuccessfulResponse, response.IsSuccessfulResponse ? string.Empty : ((Cloud.Response.ErrorCloudResponse)response).Message);
             }
 
-            var info = x as Cloud.Response.UserInfoCloudResponse;
+            var info = response as Cloud.Response.UserInfoCloudResponse;
 
             // Only successful responses reach this point, so the message is always empty.
-            return new UserInfoResult(x.IsSuccessfulResponse, x.IsSuccessfulResponse ? string.Empty : ((Cloud.Response.ErrorCloudResponse)x).Message)
+            return new UserInfoResult(response.IsSuccessfulResponse, response.IsSuccessfulResponse ? string.Empty : ((Cloud.Response.ErrorCloudResponse)response).Message)
             {
                 Email = info.Email,
                 FirstName = info.Firstname,
@@ -214,9 +214,9 @@ namespace GARRIVAN.Sensor.API.Manager
         //
         public async Task<APIResult> ForgotPassword(string email)
         {
-            var x = await API.ForgotPassword(email);
+            var response = await API.ForgotPassword(email);
 
-            return new APIResult(x.IsSuccessfulResponse, x.IsSuccessfulResponse ? string.Empty : ((Cloud.Response.ErrorCloudResponse)x).Message);
+            return new APIResult(response.IsSuccessfulResponse, response.IsSuccessfulResponse ? string.Empty : ((Cloud.Response.ErrorCloudResponse)response).Message);
         }
 
         //
@@ -224,9 +224,9 @@ namespace GARRIVAN.Sensor.API.Manager
         //
         public async Task<APIResult> ResetPassword(string email, string code, string password)
         {
-            var x = await API.ResetPassword(email, code, password);
+            var response = await API.ResetPassword(email, code, password);
 
-            return new APIResult(x.IsSuccessfulResponse, x.IsSuccessfulResponse ? string.Empty : ((Cloud.Response.ErrorCloudResponse)x).Message);
+            return new APIResult(response.IsSuccessfulResponse, response.IsSuccessfulResponse ? string.Empty : ((Cloud.Response.ErrorCloudResponse)response).Message);
         }
 
         //
@@ -254,10 +254,10 @@ namespace GARRIVAN.Sensor.API.Manager
         {
             if (Settings.Contains("Email"))
             {
-                var x = Settings.Get<string>("Email");
+                var savedEmail = Settings.Get<string>("Email");
                 // The setting is dropped only for the same address, ignoring case; the secure
                 // entries below are removed either way.
-                if (x.Equals(email, StringComparison.OrdinalIgnoreCase))
+                if (savedEmail.Equals(email, StringComparison.OrdinalIgnoreCase))
                 {
                     Settings.Remove("Email");
                 }
