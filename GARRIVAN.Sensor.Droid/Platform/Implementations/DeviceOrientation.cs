@@ -12,9 +12,9 @@ namespace GARRIVAN.Sensor.Droid.Platform.Implementations
             var rotation = windowManager.DefaultDisplay.Rotation;
             // Rotation0 and Rotation180 are counted as Portrait, every other rotation as
             // Landscape, relative to the display's natural orientation.
-            bool isTablet = rotation == SurfaceOrientation.Rotation0 || rotation == SurfaceOrientation.Rotation180;
+            bool isPortrait = rotation == SurfaceOrientation.Rotation0 || rotation == SurfaceOrientation.Rotation180;
 
-            return isTablet ? DeviceOrientations.Portrait : DeviceOrientations.Landscape;
+            return isPortrait ? DeviceOrientations.Portrait : DeviceOrientations.Landscape;
         }
     }
 }
