@@ -29,9 +29,9 @@ namespace GARRIVAN.Sensor.Converters
     /// <summary>
     /// The setting's switch: Enabled or Disabled.
     /// </summary>
-    public class EnabledOrDisabledCoverter : BoolToTextConverter
+    public class EnabledOrDisabledConverter : BoolToTextConverter
     {
-        public EnabledOrDisabledCoverter() : base("Enabled", "Disabled") { }
+        public EnabledOrDisabledConverter() : base("Enabled", "Disabled") { }
     }
 
     public class ExtendedOrNotConverter : BoolToTextConverter
