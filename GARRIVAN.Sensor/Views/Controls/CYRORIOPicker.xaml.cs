@@ -42,7 +42,7 @@ namespace GARRIVAN.Sensor.Views.Controls
             var cyrorioPicker = bindable as CYRORIOPicker;
             if (cyrorioPicker != null)
             {
-                var iconLabel = (cyrorioPicker as CYRORIOPicker).PickerIconLabel;
+                var iconLabel = cyrorioPicker.PickerIconLabel;
                 iconLabel.Text = newValue?.ToString();
             }
         }
@@ -52,7 +52,7 @@ namespace GARRIVAN.Sensor.Views.Controls
             var cyrorioPicker = bindable as CYRORIOPicker;
             if (cyrorioPicker != null)
             {
-                var nameLabel = (cyrorioPicker as CYRORIOPicker).PickerNameLabel;
+                var nameLabel = cyrorioPicker.PickerNameLabel;
                 // A cleared selection shows as an empty label instead of throwing.
                 if (newValue == null)
                     newValue = "";

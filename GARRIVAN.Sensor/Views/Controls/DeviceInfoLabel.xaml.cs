@@ -32,10 +32,10 @@ namespace GARRIVAN.Sensor.Views.Controls
         /// </summary>
         static void OnTitleChanged(BindableObject bindable, object oldValue, object newValue)
         {
-            var s = bindable as DeviceInfoLabel;
-            if (s != null)
+            var view = bindable as DeviceInfoLabel;
+            if (view != null)
             {
-                s.TitleLabel.Text = (string)newValue;
+                view.TitleLabel.Text = (string)newValue;
             }
         }
 
@@ -50,10 +50,10 @@ namespace GARRIVAN.Sensor.Views.Controls
         /// </summary>
         static void OnContentChanged(BindableObject bindable, object oldValue, object newValue)
         {
-            var s = bindable as DeviceInfoLabel;
-            if (s != null)
+            var view = bindable as DeviceInfoLabel;
+            if (view != null)
             {
-                s.ContentLabel.Text = (string)newValue;
+                view.ContentLabel.Text = (string)newValue;
             }
         }
 
@@ -65,10 +65,10 @@ namespace GARRIVAN.Sensor.Views.Controls
 
         static void OnLabelFontSizeChanged(BindableObject bindable, object oldValue, object newValue)
         {
-            var s = bindable as DeviceInfoLabel;
-            if (s != null)
+            var view = bindable as DeviceInfoLabel;
+            if (view != null)
             {
-                s.DeviceLabel.FontSize = (double)newValue;
+                view.DeviceLabel.FontSize = (double)newValue;
             }
         }
     }

@@ -14,16 +14,16 @@ namespace GARRIVAN.Sensor.Views.Pages
             // Keeps content clear of the iOS notch and home indicator.
             On<iOS>().SetUseSafeArea(true);
 
-            DisableSwitch.PropertyChanged += DisableSwitch_PropertyChanged;
+            EnabledSwitch.PropertyChanged += EnabledSwitch_PropertyChanged;
         }
 
         /// <summary>
         /// Runs on every property change, not only IsToggled; turning hold-off off also clears
         /// AutoSwitch, which writes IsAutomatic back through its binding.
         /// </summary>
-        private void DisableSwitch_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        private void EnabledSwitch_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            if (!DisableSwitch.IsToggled)
+            if (!EnabledSwitch.IsToggled)
             {
                 AutoSwitch.IsToggled = false;
             }

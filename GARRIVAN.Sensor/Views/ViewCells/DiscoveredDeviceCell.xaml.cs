@@ -56,7 +56,7 @@ namespace GARRIVAN.Sensor.Views.ViewCells
         static void IsRecentUploadPropertyChanged(BindableObject bindable, object oldValue, object newValue)
         {
             if (bindable is DiscoveredDeviceCell ddc)
-                ddc.RecentlyUpload.IsVisible = (bool)newValue;
+                ddc.RecentUploadLabel.IsVisible = (bool)newValue;
         }
 
         /// <summary>

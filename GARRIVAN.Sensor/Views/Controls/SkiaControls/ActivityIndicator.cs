@@ -81,10 +81,10 @@ namespace GARRIVAN.Sensor.Views.Controls.SkiaControls
                 }
                 // Degrees are converted to radians for Math.Cos and Math.Sin. For example, 60
                 // degrees gives about 1.047.
-                var couteAngle = (newAng) * Math.PI / 180;
-                float cornerX = (float)(x + Math.Cos(couteAngle) * DPToPixel(centerOffsetMod));
-                float cornerY = (float)(y + Math.Sin(couteAngle) * DPToPixel(centerOffsetMod));
-                canvas.DrawCircle(cornerX, cornerY, DPToPixel(ballRadius), paint);
+                var radians = (newAng) * Math.PI / 180;
+                float ballX = (float)(x + Math.Cos(radians) * DPToPixel(centerOffsetMod));
+                float ballY = (float)(y + Math.Sin(radians) * DPToPixel(centerOffsetMod));
+                canvas.DrawCircle(ballX, ballY, DPToPixel(ballRadius), paint);
             }
         }
 

@@ -172,7 +172,7 @@ namespace GARRIVAN.Sensor.Views.Controls.SkiaControls
                 else
                 {
                     // Unlit bars keep the same colour at half alpha (127).
-                    DrawBar(canvas, barRect, (barIsBelowCurrentLevel ? barColor: new SKColor(barColor.Red, barColor.Green, barColor.Blue, (byte)(127))));
+                    DrawBar(canvas, barRect, (barIsBelowCurrentLevel ? barColor: new SKColor(barColor.Red, barColor.Green, barColor.Blue, 127)));
                 }
             }
         }
