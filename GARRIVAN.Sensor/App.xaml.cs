@@ -146,11 +146,11 @@ namespace GARRIVAN.Sensor
         /// </summary>
         private async Task<INavigationResult> AttemptAutoLogin()
         {
-            var UserManager = Container.Resolve<IAppManager>();
+            var userManager = Container.Resolve<IAppManager>();
             LoginResult loginResult = null;
             // try login if saved details available
-            if (!string.IsNullOrWhiteSpace(UserManager.RememberedEmail))
-                loginResult = await UserManager.AutoLogin();
+            if (!string.IsNullOrWhiteSpace(userManager.RememberedEmail))
+                loginResult = await userManager.AutoLogin();
             // loginResult stays null when no email was remembered, and a null or failed result
             // goes to LoginPage.
             if (loginResult?.IsSuccess == true)

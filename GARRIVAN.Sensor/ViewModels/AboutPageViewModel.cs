@@ -31,9 +31,9 @@ namespace GARRIVAN.Sensor.ViewModels
             set { 
                 // The old value is captured before SetProperty so storage is written only on a
                 // real change.
-                var temp = isEngineering;
+                var oldValue = isEngineering;
                 SetProperty(ref isEngineering, value);
-                if (temp != value)
+                if (oldValue != value)
                 {
                     UpdateAppMode();
                 }
@@ -62,12 +62,12 @@ namespace GARRIVAN.Sensor.ViewModels
 
         public async void OnNavigatedTo(INavigationParameters parameters)
         {
-            // A missing or unparsable stored value leaves temp false, so engineering mode defaults
-            // to off.
-            bool.TryParse(await SecureStorage.GetAsync("Engineering"), out bool temp);
+            // A missing or unparsable stored value leaves storedIsEngineering false, so engineering
+            // mode defaults to off.
+            bool.TryParse(await SecureStorage.GetAsync("Engineering"), out bool storedIsEngineering);
             // Loading a stored true goes through the setter and writes the same value back to
             // storage.
-            IsEngineering = temp;
+            IsEngineering = storedIsEngineering;
             Version = VersionTracking.CurrentVersion + " (Build " + VersionTracking.CurrentBuild + ")";
         }
         #endregion

@@ -169,7 +169,7 @@ namespace GARRIVAN.Sensor.ViewModels
             if (!ConnectedDevice.Profile.ContinuousDimmingEnabled)
             {
                 // Remember how many changes were recorded before the defaults are written.
-                int oldChange = ConnectedDevice.Profile.ChangedProperties.Count;
+                int oldChangeCount = ConnectedDevice.Profile.ChangedProperties.Count;
                 ConnectedDevice.Profile.ContinuousDimmingEnabled = false;
                 ConnectedDevice.Profile.DayOccupiedTarget = 30;
                 ConnectedDevice.Profile.DayOccupiedTimeDelay = 5;
@@ -186,7 +186,7 @@ namespace GARRIVAN.Sensor.ViewModels
                 // are not recorded as user edits. For example, with 2 earlier changes and 10 added
                 // by the setters, only the first 2 are kept. This relies on the setters appending
                 // to the end of the list.
-                ConnectedDevice.Profile.ChangedProperties = ConnectedDevice.Profile.ChangedProperties.Take(oldChange).ToList();
+                ConnectedDevice.Profile.ChangedProperties = ConnectedDevice.Profile.ChangedProperties.Take(oldChangeCount).ToList();
             }
         }
         /// <summary>

@@ -130,8 +130,7 @@ namespace GARRIVAN.Sensor.ViewModels
                     if (isClosing) { return; }
                     // The slider reports a double, so a value of 37.6 becomes level 38 before it
                     // is stored.
-                    int n = (int)Math.Round((double)value);
-                    LevelSliderValue = n;
+                    LevelSliderValue = (int)Math.Round((double)value);
 
                     // The Token of an existing source is never null, so this only checks that an
                     // earlier source exists.
@@ -193,11 +192,9 @@ namespace GARRIVAN.Sensor.ViewModels
                 void OnFlashSliderChanged(object value)
                 {
                     // Round to integer
-                    double x = (double)value;
                     // Rounded the same way as the level, but a flash change is never sent to the
                     // unit from here.
-                    int n = (int)Math.Round(x);
-                    FlashSliderValue = n;
+                    FlashSliderValue = (int)Math.Round((double)value);
                 }
 
         public void OnNavigatedFrom(INavigationParameters parameters)

@@ -226,11 +226,11 @@ namespace GARRIVAN.Sensor.ViewModels
 
             // The arrival parameters are copied into the outgoing set unless a key of the same
             // name is already there.
-            foreach (var key in NavigationParameters)
+            foreach (var parameter in NavigationParameters)
             {
-                if (!parameters.ContainsKey(key.Key))
+                if (!parameters.ContainsKey(parameter.Key))
                 {
-                    parameters.Add(key.Key, key.Value);
+                    parameters.Add(parameter.Key, parameter.Value);
                 }
             }
         }

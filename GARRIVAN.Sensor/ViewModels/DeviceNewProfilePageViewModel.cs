@@ -144,21 +144,19 @@ namespace GARRIVAN.Sensor.ViewModels
             // into an FDP profile.
             if (newProfile is FDPProfile && Device.Profile is FDPProfile)
             {
-                var FDPProfile = Device.Profile as FDPProfile;
+                var deviceFDPProfile = Device.Profile as FDPProfile;
 
-                (newProfile as FDPProfile).HighModeFDP = FDPProfile.HighModeFDP;
-                (newProfile as FDPProfile).LowModeEnabledFDP = FDPProfile.LowModeEnabledFDP;
-                (newProfile as FDPProfile).LowModeFDP = FDPProfile.LowModeFDP;
-                (newProfile as FDPProfile).TimeDelayDALIEnabled = FDPProfile.TimeDelayDALIEnabled;
-                (newProfile as FDPProfile).TimeDelayDALIMinutes = FDPProfile.TimeDelayDALIMinutes;
-                (newProfile as FDPProfile).TimeDelayDALISeconds = FDPProfile.TimeDelayDALISeconds;
-                (newProfile as FDPProfile).TimeDelay10VEnabled = FDPProfile.TimeDelay10VEnabled;
-                (newProfile as FDPProfile).TimeDelay10VMinutes = FDPProfile.TimeDelay10VMinutes;
-                (newProfile as FDPProfile).FadeTime = FDPProfile.FadeTime;
-                (newProfile as FDPProfile).FadeTimeExtended = FDPProfile.FadeTimeExtended;
-                (newProfile as FDPProfile).FadeRate = FDPProfile.FadeRate;
-
-                newProfile = (FDPProfile)newProfile;
+                (newProfile as FDPProfile).HighModeFDP = deviceFDPProfile.HighModeFDP;
+                (newProfile as FDPProfile).LowModeEnabledFDP = deviceFDPProfile.LowModeEnabledFDP;
+                (newProfile as FDPProfile).LowModeFDP = deviceFDPProfile.LowModeFDP;
+                (newProfile as FDPProfile).TimeDelayDALIEnabled = deviceFDPProfile.TimeDelayDALIEnabled;
+                (newProfile as FDPProfile).TimeDelayDALIMinutes = deviceFDPProfile.TimeDelayDALIMinutes;
+                (newProfile as FDPProfile).TimeDelayDALISeconds = deviceFDPProfile.TimeDelayDALISeconds;
+                (newProfile as FDPProfile).TimeDelay10VEnabled = deviceFDPProfile.TimeDelay10VEnabled;
+                (newProfile as FDPProfile).TimeDelay10VMinutes = deviceFDPProfile.TimeDelay10VMinutes;
+                (newProfile as FDPProfile).FadeTime = deviceFDPProfile.FadeTime;
+                (newProfile as FDPProfile).FadeTimeExtended = deviceFDPProfile.FadeTimeExtended;
+                (newProfile as FDPProfile).FadeRate = deviceFDPProfile.FadeRate;
             }
 
             // These shared settings are copied for both profile types.

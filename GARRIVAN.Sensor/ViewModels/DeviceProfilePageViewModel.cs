@@ -130,18 +130,18 @@ namespace GARRIVAN.Sensor.ViewModels
             switch (SelectedProfileType)
             {
                 case ProfileType.FSP:
-                    NavigationParameters paramOne = new NavigationParameters();
-                    paramOne.Add("Profile", profile);
+                    NavigationParameters fspParameters = new NavigationParameters();
+                    fspParameters.Add("Profile", profile);
                     // Pending changes are cleared before navigating, so the settings page starts
                     // with no changes recorded.
                     profile.ChangedProperties.Clear();
-                    await NavigationService.NavigateAsync("ProfileSettingsPage", paramOne);
+                    await NavigationService.NavigateAsync("ProfileSettingsPage", fspParameters);
                     break;
                 case ProfileType.FDP:
-                    NavigationParameters paramTwo = new NavigationParameters();
-                    paramTwo.Add("Profile", profile);
+                    NavigationParameters fdpParameters = new NavigationParameters();
+                    fdpParameters.Add("Profile", profile);
                     profile.ChangedProperties.Clear();
-                    await NavigationService.NavigateAsync("ProfileSettingsPageFDP", paramTwo);
+                    await NavigationService.NavigateAsync("ProfileSettingsPageFDP", fdpParameters);
                     break;
             }
         }

@@ -202,10 +202,10 @@ namespace GARRIVAN.Sensor.ViewModels
                 {
                     Firmware = nextFirmware;
 
-                    using (var str = assembly.GetManifestResourceStream(file))
+                    using (var resourceStream = assembly.GetManifestResourceStream(file))
                     using (var memStream = new MemoryStream())
                     {
-                        str.CopyTo(memStream);
+                        resourceStream.CopyTo(memStream);
                         Firmware.Image = memStream.ToArray();
                     }
                 }

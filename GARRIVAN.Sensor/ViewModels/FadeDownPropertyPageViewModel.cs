@@ -144,7 +144,7 @@ namespace GARRIVAN.Sensor.ViewModels
                 IsSwitchToggled = Profile.FadeDownEnabled;
                 // When fade-down is off, the slider starts at the default FSP profile's value, so
                 // switching it on shows a sensible value.
-                SliderValue = Profile.FadeDownEnabled ? Profile.FadeDown : ((Profile) FSPProfile.DefaultProfile).FadeDown;
+                SliderValue = Profile.FadeDownEnabled ? Profile.FadeDown : FSPProfile.DefaultProfile.FadeDown;
             }
 
             // An explicit Title parameter wins. Otherwise the profile name is used, which is null
