@@ -114,9 +114,9 @@ namespace GARRIVAN.Sensor.ViewModels
                         }
                     });
                 }
-                catch (Exception comp)
+                catch (Exception ex)
                 {
-                    Console.WriteLine(comp);
+                    Console.WriteLine(ex);
                 }
             }
             else

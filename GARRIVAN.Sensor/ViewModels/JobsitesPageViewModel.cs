@@ -104,9 +104,9 @@ namespace GARRIVAN.Sensor.ViewModels
                     }
                 });
             }
-            catch(Exception comp)
+            catch(Exception ex)
             {
-                Console.WriteLine(comp);
+                Console.WriteLine(ex);
             }
         }
 
@@ -127,9 +127,9 @@ namespace GARRIVAN.Sensor.ViewModels
                     Deleting = false;
                 }
             }
-            catch (Exception comp)
+            catch (Exception ex)
             {
-                Console.WriteLine(comp);
+                Console.WriteLine(ex);
             }
         }
 

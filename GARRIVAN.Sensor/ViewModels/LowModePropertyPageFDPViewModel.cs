@@ -109,9 +109,8 @@ namespace GARRIVAN.Sensor.ViewModels
         void OnSliderChanged(object value)
         {
             // The command parameter must be a boxed double; any other type throws when cast.
-            var temp = (double)value;
             // Banker's rounding: 2.5 becomes 2 and 3.5 becomes 4.
-            SliderValue = (int)Math.Round(temp, MidpointRounding.ToEven);
+            SliderValue = (int)Math.Round((double)value, MidpointRounding.ToEven);
         }
 
         async Task CancelTapped()
@@ -154,9 +153,9 @@ namespace GARRIVAN.Sensor.ViewModels
                     Increments = translateManager.Translate("IncrementsLowModeFDP")
                 });
             }
-            catch (Exception comp)
+            catch (Exception ex)
             {
-                Console.WriteLine(comp);
+                Console.WriteLine(ex);
             }
         }
 

@@ -158,9 +158,9 @@ namespace GARRIVAN.Sensor.ViewModels
                     Increments = translateManager.Translate("IncrementsLowMode")
                 });
             }
-            catch(Exception comp)
+            catch(Exception ex)
             {
-                Console.WriteLine(comp);
+                Console.WriteLine(ex);
             }
         }
 

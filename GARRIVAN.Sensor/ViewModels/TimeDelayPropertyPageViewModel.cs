@@ -150,8 +150,8 @@ namespace GARRIVAN.Sensor.ViewModels
         /// </summary>
         private void OnSliderChanged(object value)
         {
-            double seconds = (double)value;
-            SliderValue = seconds >= 1 ? (int)Math.Round(seconds, MidpointRounding.ToEven) : 0.5;
+            double minutes = (double)value;
+            SliderValue = minutes >= 1 ? (int)Math.Round(minutes, MidpointRounding.ToEven) : 0.5;
         }
 
         public void OnNavigatedFrom(INavigationParameters parameters)

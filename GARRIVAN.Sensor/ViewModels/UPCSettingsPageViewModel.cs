@@ -127,10 +127,10 @@ namespace GARRIVAN.Sensor.ViewModels
             {
                 using (var stream = assembly.GetManifestResourceStream(resourceName))
                 {
-                    var upclist = JsonConvert.DeserializeObject<IEnumerable<UPCCode>> (await new StreamReader(stream).ReadToEndAsync());
+                    var allCodes = JsonConvert.DeserializeObject<IEnumerable<UPCCode>> (await new StreamReader(stream).ReadToEndAsync());
                     // Keeps only codes for the connected device's type, so the choices match the
                     // hardware.
-                    UPCList = new ObservableCollection<UPCCode>(upclist.Where(x => x.DeviceType == Device.DeviceType));
+                    UPCList = new ObservableCollection<UPCCode>(allCodes.Where(x => x.DeviceType == Device.DeviceType));
                 }
             }
 

@@ -138,9 +138,9 @@ namespace GARRIVAN.Sensor.ViewModels
 
         private void OnSliderChanged(object value)
         {
-            double slider = (double)value;
+            double minutes = (double)value;
             // Banker's rounding to whole minutes: 4.5 becomes 4 and 5.5 becomes 6.
-            SliderValue = (int)Math.Round(slider, MidpointRounding.ToEven);
+            SliderValue = (int)Math.Round(minutes, MidpointRounding.ToEven);
         }
 
         private async Task HelpPopup()
